@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using CentralDataManager;
+using LiveCharts;
+using LiveCharts.Wpf;
+using LiveCharts.Defaults;
+using LiveCharts.Configurations;
+using DataModel;
+using Util;
+
+namespace Pollux.UserControls.Auflager
+{
+    /// <summary>
+    /// Interaktionslogik für AuflagerView.xaml
+    /// </summary>
+    public partial class AuflagerView : UserControl
+    {
+        #region Properties
+
+        public string[] Labels { get; set; }
+        public Func<double, string> YFormatter { get; set; }
+
+        public EdgeModel SelectedEdge
+        {
+            get => mSelectedEdge;
+            set
+            {
+                if(mSelectedEdge != value)
+                {
+                    mSelectedEdge = value;
+				}
+			}
+        }
+        private EdgeModel mSelectedEdge;
+
+        /// <summary>
+        /// Setting one source clears the other, so Visualize can tell whether to read a load case
+        /// or a combination.
+        /// </summary>
+        public LastfallKombination SelectedLFK
+        {
+            get => mSelectedLFK;
+            set
+            {
+                mSelectedLFK = value;
+                mSelectedLastfall = null;
+            }
+        }
+        private LastfallKombination mSelectedLFK;
+
+        public Lastfall SelectedLastfall
+        {
+            get { return mSelectedLastfall; }
+            set
+            {
+                mSelectedLastfall = value;
+                mSelectedLFK = null;
+            }
+        }
+        private Lastfall mSelectedLastfall;
+
+        public AxisType SelectedAxis
+        {
+            get => mSelectedAxis;
+            set
+            {
+                mSelectedAxis = value;
+            }
+        }
+        private AxisType mSelectedAxis;
+
+        #endregion 
+
+        #region Constructor
+
+        public AuflagerView()
+        {
+            YFormatter = value => value.ToString();
+            InitializeComponent();
+        }
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Leaves the current chart untouched when nothing is selected or no result exists for the
+        /// selection.
+        /// </summary>
+        public void Visualize()
+        {
+            if (mSelectedEdge == null || (mSelectedLastfall == null && mSelectedLFK == null))
+                return;
+
+            DataManager dManager = DataManager.Instance;
+
+            if(mSelectedLastfall != null && !dManager.Output.LastfallErgebnisse.ContainsKey(mSelectedLastfall))
+                return;
+
+
+            if (mSelectedLFK != null && !dManager.Output.LFKErgebnisse.ContainsKey(mSelectedLFK))
+                return;
+
+            Dictionary<int, double> reactions;
+            if (mSelectedLastfall != null)
+                reactions = CDUtil.GetReactionsForEdge(mSelectedEdge, mSelectedLastfall, mSelectedAxis);
+            else
+                reactions = CDUtil.GetReactionsForEdge(mSelectedEdge, mSelectedLFK, mSelectedAxis);
+
+            GenerateLineGraph(reactions, mSelectedEdge.Length);
+        }
+
+
+        /// <summary>
+        /// Draws the reaction values along the edge together with a flat line at their weighted
+        /// average.
+        /// </summary>
+        private void GenerateLineGraph(Dictionary<int, double> Verformungen, double edgeLength)
+        {
+
+            double[] y1 = new double[Verformungen.Count];
+            double[] y2 = new double[Verformungen.Count];
+
+            string[] labels = new string[Verformungen.Count];
+
+            double averagePoints = Math.Round(Verformungen.Values.Sum() / (Verformungen.Count - 1), 2);
+
+            // durchschnitt mit wichtung (2* Randwert, 1* Wert Mittelwert)
+            double averageWithWeight = 0;
+            int cnt = 0;
+            foreach (double xp in Verformungen.Values)
+            {
+                if (cnt == 0 || cnt == Verformungen.Count - 1)
+                {
+                    averageWithWeight += xp * 2;
+                }
+                else
+                {
+                    averageWithWeight += xp;
+                }
+                cnt++;
+            }
+            // End values count twice and the sum is divided by Count - 1; for values 1, 2, 3 this
+            // gives (2 + 2 + 6) / 2 = 5.00.
+            averagePoints = Math.Round((averageWithWeight / (Verformungen.Count - 1)), 2);
+
+            //Punkte auslesen
+
+            double[] positionen = Verformungen.Values.ToArray();
+
+            //Index
+            int i = 0;
+
+            //Abstand;
+            double distance = edgeLength / (Verformungen.Count - 1);
+            // Labels are evenly spaced along the edge; a 4 m edge with 5 values gives 0, 1, 2, 3
+            // and 4 m.
+            double dis = 0;
+
+            foreach (double pos in Verformungen.Values)
+            {
+                // Every point gets the same average so that series draws as a horizontal line.
+                y1[i] = averagePoints;
+                y2[i] = Math.Round(positionen[i], 2);
+
+                labels[i] = (Math.Round(dis, 2)).ToString() + " m";
+                dis += distance;
+
+                i++;
+            }
+
+            Func<ChartPoint, string> labelPoint = chartPoint => string.Format("{0} kN/m", chartPoint.Y);
+
+            SeriesCollection SeriesCollection = new SeriesCollection
+            {
+                new LineSeries
+                {
+                    LineSmoothness = 0,
+                    PointGeometry = DefaultGeometries.Diamond,
+                    Title = "Wert",
+                    Foreground = Brushes.DodgerBlue,
+                    Values = new ChartValues<double>(y2),
+                    PointForeground = Brushes.DodgerBlue,
+                    PointGeometrySize = 10,
+                    Fill = Brushes.Transparent,
+                    LabelPoint = labelPoint
+                },
+                new LineSeries
+
+                {
+                    Title = "Durchschnitt",
+                    LineSmoothness = 0,
+                    Foreground = Brushes.Orange,
+                    PointGeometry = DefaultGeometries.None,
+                    Values = new ChartValues<double>(y1),
+                    Fill = Brushes.Transparent,
+                    LabelPoint = labelPoint
+                },
+            };
+
+            XAxis.Labels = labels;
+
+            MyLiveChart.Series = SeriesCollection;
+
+            // The axis title depends on the chosen axis type.
+            UnitAxis.Title = SelectedAxis == AxisType.Verschiebung ? "[kN/m]" : "[kNm/m]";
+        }
+
+        #endregion
+    }
+}
