@@ -407,5 +407,10 @@ namespace DataModel
                 return false;
             }
         }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }
