@@ -92,7 +92,7 @@ namespace Pollux.Tests
         [InlineData(LFResultDisplayUnit.V, LFKResultDisplayUnit.FeldV)]
         [InlineData(LFResultDisplayUnit.Vy, LFKResultDisplayUnit.Schubkraft_y)]
         [InlineData(LFResultDisplayUnit.Setzung, LFKResultDisplayUnit.Setzung)]
-        [InlineData(LFResultDisplayUnit.MXY, LFKResultDisplayUnit.None)]
+        [InlineData(LFResultDisplayUnit.MXY, LFKResultDisplayUnit.StützM_xx)]
         public void SetLFKDisplayUnit_MapsLoadCaseUnit(LFResultDisplayUnit lfUnit, LFKResultDisplayUnit expected)
         {
             ViewManager.Instance.LFDisplayUnit = lfUnit;

@@ -34,7 +34,7 @@ namespace CentralDataManager
         /// <summary>
         /// Throws KeyNotFoundException if the combination has no result or the edge has no beam
         /// result. Results are read in groups of five: within each group only the first entry is
-        /// charted and the fifth is skipped. The second-to-last entry is always charted.
+        /// charted and the fifth is skipped. The last entry is always charted.
         /// </summary>
         public static ParsedBeamResult GetBeamResultForBeam(EdgeModel SelectedEdge, LastfallKombination SelectedLFK)
         {
@@ -54,10 +54,10 @@ namespace CentralDataManager
                 // on opposite sides of the chart axis.
                 if (item.Type == TensionType.Bottom)
                     asMain = -1 * asMain;
-                // The second-to-last index is charted even when it would otherwise be skipped as
-                // the fifth of its group. For example, with 20 results j=19 is charted here, while
-                // j=20 falls through and is skipped by the modulo test.
-                if (j == beamResult.Results.Count - 1)
+                // The last index, the far end of the beam, is charted even though it would
+                // otherwise be skipped as the fifth of its group. For example, with 20 results
+                // j=20 is charted here.
+                if (j == beamResult.Results.Count)
                 {
                     ergebnis.AsmainBeamChartValues.Add(asMain);
                     ergebnis.AswBeamChartValues.Add(item.Asw);
@@ -185,12 +185,12 @@ namespace CentralDataManager
                 var node = NodeModel.GetNodeWithID(nodeID);
                 // Spring nodes report the raw nodal force. Other nodes are divided by their
                 // tributary length to give a line reaction. End nodes carry half a segment; for
-                // example, a reaction of 0.004 with 2 m segments gives 4/2/2 = 1 at the end nodes
+                // example, a reaction of 0.004 with 2 m segments gives 4/(2/2) = 4 at the end nodes
                 // and 4/2 = 2 at inner nodes.
                 if (node != null && node.HasSpring)
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000);
                 else if (i == 0 || i == nodeIDs.Count - 1)
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength / 2);
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (singleNodeLength / 2));
                 else
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength);
             }
@@ -229,7 +229,7 @@ namespace CentralDataManager
                 if (node != null && node.HasSpring)
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000);
                 else if (i == 0 || i == nodeIDs.Count - 1)
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength / 2);
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (singleNodeLength / 2));
                 else
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength);
             }

@@ -12,7 +12,7 @@ namespace Util {
 
 		/// <summary>
 		/// The combination quantity shown for a load case quantity (heatmap and legend always read the combination unit).
-		/// MXY has no combination counterpart and maps to None.
+		/// MXY takes the fifth moment unit of the combinations, StützM_xx (the twisting moment there).
 		/// </summary>
 		public static LFKResultDisplayUnit GetLfkUnitForLfUnit(LFResultDisplayUnit unit) {
 			switch (unit) {
@@ -20,6 +20,7 @@ namespace Util {
 				case LFResultDisplayUnit.M_xxQuer: return LFKResultDisplayUnit.FeldM_xxQuer;
 				case LFResultDisplayUnit.M_yy: return LFKResultDisplayUnit.FeldM_yy;
 				case LFResultDisplayUnit.M_yyQuer: return LFKResultDisplayUnit.FeldM_yyQuer;
+				case LFResultDisplayUnit.MXY: return LFKResultDisplayUnit.StützM_xx;
 				case LFResultDisplayUnit.V: return LFKResultDisplayUnit.FeldV;
 				case LFResultDisplayUnit.Vx: return LFKResultDisplayUnit.Schubkraft_x;
 				case LFResultDisplayUnit.Vy: return LFKResultDisplayUnit.Schubkraft_y;
