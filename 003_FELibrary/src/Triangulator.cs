@@ -208,7 +208,8 @@ namespace FELibrary
                 if (eEdge.HasBearing || CDUtil.EdgeHasLoad(eEdge) || eEdge.HasBeamOrSpring)
                 {
                     //Teilen, damit Lager-Übergänge hinhauen
-                    var edgePoints = LineSplitter.SplitLine(new System.Windows.Point(eEdge.StartNode.X, eEdge.StartNode.Y), new System.Windows.Point(eEdge.EndNode.X, eEdge.EndNode.Y), linesplitMaxLength);
+                    // A beam or spring edge needs at least one inner vertex, so a short one is halved.
+                    var edgePoints = LineSplitter.SplitLine(new System.Windows.Point(eEdge.StartNode.X, eEdge.StartNode.Y), new System.Windows.Point(eEdge.EndNode.X, eEdge.EndNode.Y), eEdge.HasBeamOrSpring ? Math.Min(linesplitMaxLength, eEdge.Length / 2) : linesplitMaxLength);
                     var previousVertex = eEdge.StartNode.TriVertex;
                     previousVertex.LocalCoordinateString = eEdge.EdgeLcsString();
                     for (int i = 1; i < edgePoints.Count - 1; i++)

@@ -1,0 +1,145 @@
+using CentralDataManager;
+using DataModel;
+using System;
+using System.Linq;
+using System.Windows;
+using Util;
+using Xunit;
+
+namespace Pollux.Tests
+{
+    /// <summary>
+    /// The calculation as MainViewModel starts it (TestSlab.Calculate), with the mesher and solver
+    /// stand-ins. Results are in display units: kN, kNm, mm, cm².
+    /// </summary>
+    [Collection("Model")]
+    public class CalculationTests
+    {
+        private const double TotalLoad = TestSlab.Load * TestSlab.Span * TestSlab.Width;
+
+        private static DataOutput Output { get { return TestSlab.Output; } }
+
+        /// <summary>
+        /// Solver element number of the element that contains the point.
+        /// </summary>
+        private static int ElementAt(double x, double y)
+        {
+            return Output.TriangleResult.CurrentTriangles.Values.First(t => HelperMethods.IsPointInTriangle(new Point(x, y), t.P0, t.P1, t.P2)).ID + 1;
+        }
+
+        /// <summary>
+        /// Integral of the line reactions [kN/m] CDUtil gives along the edge; end nodes carry half a
+        /// segment.
+        /// </summary>
+        private static double EdgeReaction(EdgeModel edge, Lastfall lastfall)
+        {
+            var values = CDUtil.GetReactionsForEdge(edge, lastfall, AxisType.Z).Values.ToList();
+            double segment = edge.Length / (edge.SegmentInnerVertices.Count + 1);
+            return values.Select((v, i) => v * (i == 0 || i == values.Count - 1 ? segment / 2 : segment)).Sum();
+        }
+
+        [Fact]
+        public void OneWaySlab_ReactionsCarryTheLoad_MidspanMomentIsQL2Over8_DeflectionHasTheLoadsSign()
+        {
+            var slab = TestSlab.Build();
+
+            Assert.True(TestSlab.Calculate());
+
+            // Reactions act against the load.
+            Assert.Equal(-TotalLoad, EdgeReaction(slab.Edges[1], slab.Lastfall) + EdgeReaction(slab.Edges[3], slab.Lastfall), 1);
+            var mitte = Output.LastfallErgebnisse[slab.Lastfall].FEResult.FEElementResults[ElementAt(2, 3)];
+            double qL2durch8 = TestSlab.Load * TestSlab.Span * TestSlab.Span / 8;
+            Assert.InRange(mitte.mxx, 0.93 * qL2durch8, 1.07 * qL2durch8);
+            // 5qL⁴/384D in mm, D = E t³/12(1 - ν²) with E = 31000 MPa (C25/30), t = 0.2 m
+            double d = 31000 * Math.Pow(0.2, 3) / 12 / (1 - 0.2 * 0.2);
+            double w = 5 * TestSlab.Load / 1000 * Math.Pow(TestSlab.Span, 4) / (384 * d) * 1000;
+            Assert.InRange(mitte.Verformung, 0.9 * w, 1.1 * w);
+        }
+
+        [Fact]
+        public void Combination_FactorsTheLoadCase_DesignsBottomReinforcementAtMidspanAndNoneOnTop()
+        {
+            var slab = TestSlab.Build();
+
+            Assert.True(TestSlab.Calculate());
+
+            int mitte = ElementAt(2, 3);
+            var lastfall = Output.LastfallErgebnisse[slab.Lastfall].FEResult.FEElementResults[mitte];
+            var kombination = Output.LFKErgebnisse[slab.Kombination].FEResult.FEElementResults[mitte];
+            Assert.Equal(TestSlab.Factor * lastfall.mxx, kombination.mxx, 6);
+            // As ≈ mEd / (0.9 d fyd), d = 17 cm, fyd = 500/1.15 MPa, in cm²/m
+            double asSchaetzung = kombination.mxx / 1000 / (0.9 * 0.17 * 500 / 1.15) * 10000;
+            Assert.InRange(kombination.As_u_x_zug, 0.85 * asSchaetzung, 1.15 * asSchaetzung);
+            Assert.Equal(0, kombination.As_o_x_zug);
+            Assert.Equal(0, kombination.As_o_y_zug);
+        }
+
+        [Fact]
+        public void BeamOnEdge_ShorterThanTheSplitLength_GivesBeamChartValuesWithSaggingAtMidspan()
+        {
+            var slab = TestSlab.Build();
+            var balken = new BeamModel { A = 30 * 60, Iy = 30 * 60 * 60 * 60 / 12.0, BeamWidth = 30, BeamHeight = 60, BeamConcreteClass = Betonfestigkeiten.GetConcreteclassByName("C2530") };
+            TestSlab.Input.Beams.Add(balken);
+            slab.Edges[0].BeamOrSpring = balken;
+
+            // The 4 m beam edge is shorter than a split length of 5 m: it is halved, two Beam3d
+            // elements with five values each; charted are values 1, 6 and 9.
+            Assert.True(TestSlab.Calculate(5));
+
+            var chart = CDUtil.GetBeamResultForBeam(slab.Edges[0], slab.Kombination);
+            Assert.Equal(3, chart.MyBeamChartValues.Count);
+            // Value 6 is the start of the second element, at midspan: sagging is negative, and so is
+            // its bottom reinforcement.
+            Assert.True(chart.MyBeamChartValues[1] < 0);
+            Assert.Equal(chart.MyBeamChartValues.Min(), chart.MyBeamChartValues[1]);
+            Assert.True(chart.AsmainBeamChartValues[1] < 0);
+        }
+
+        [Fact]
+        public void SlabOnNodeSprings_SpringReactionsCarryTheLoad()
+        {
+            var slab = TestSlab.Build();
+            slab.Edges[1].CurrentLager.Dw = false;
+            slab.Edges[3].CurrentLager.Dw = false;
+            foreach (NodeModel node in slab.Nodes)
+            {
+                node.Spring = new SpringModel { StiffnessFz = 100 };
+            }
+
+            Assert.True(TestSlab.Calculate());
+
+            var reaktionen = slab.Nodes.Select(n => CDUtil.GetReactionForNode(n, slab.Lastfall, AxisType.Z)).ToList();
+            Assert.Equal(-TotalLoad, reaktionen.Sum(), 1);
+            Assert.All(reaktionen, r => Assert.Equal(-TotalLoad / 4, r, 1));
+        }
+
+        [Fact]
+        public void FoundationSlab_WinklerSubsoil_GivesSigmaZUnderTheLoad()
+        {
+            var slab = TestSlab.Build();
+            slab.Edges[1].CurrentLager.Dw = false;
+            slab.Edges[3].CurrentLager.Dw = false;
+            TestSlab.Input.IstBodenplatte = true;
+
+            Assert.True(TestSlab.Calculate());
+
+            // A uniform load on a free slab on Winkler springs settles evenly: σz = q everywhere.
+            var elemente = Output.LastfallErgebnisse[slab.Lastfall].FEResult.FEElementResults.Values.ToList();
+            Assert.Equal(Output.TriangleResult.CurrentTriangles.Count, elemente.Count);
+            Assert.All(elemente, e => Assert.Equal(TestSlab.Load, e.sigma_z, 3));
+        }
+
+        [Fact]
+        public void LoadsWithoutNodeOrSurface_AreSkipped_TheRestIsCalculated()
+        {
+            var slab = TestSlab.Build();
+            slab.Lastfall.PointLoads.Add(new Punktlast { Node = null, Dw = 50 });
+            slab.Lastfall.BodyLoads.Add(new Flächenlast { Surface = null, Dw = 50 });
+
+            Assert.True(TestSlab.Calculate());
+
+            var knoten = Output.LastfallErgebnisse[slab.Lastfall].OOFEMResult.NodeResults.Values;
+            Assert.Equal(-TotalLoad, knoten.Sum(n => n.Dof3.Reaction) * 1000, 1);
+        }
+    }
+}
