@@ -305,9 +305,7 @@ namespace FELibrary
                 // highest plate element number, so that the numbers do not clash.
                 int subsoilStructureMatId = materialCounter++;
 
-                // Format "N2" can insert group separators, for example 1,234.56; after the final
-                // ',' → '.' replacement this would become 1.234.56.
-                string subsoilMaterial = $"winklerpasternak {subsoilStructureMatId} d 0.0 c1 {dm.Input.Bettungsmodul.ToString("N2")} c2 0.0";
+                string subsoilMaterial = $"winklerpasternak {subsoilStructureMatId} d 0.0 c1 {dm.Input.Bettungsmodul.ToString("F2")} c2 0.0";
 
                 materialIds.Add(subsoilMaterial, subsoilStructureMatId);
 

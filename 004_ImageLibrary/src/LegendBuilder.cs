@@ -118,7 +118,6 @@ namespace ImageLibrary
                 {
                     backMap.Save(memory, ImageFormat.Png);
                     var legendBytes = memory.ToArray();
-                    backMap.Save("testlegend.png",ImageFormat.Png);
                     
                     return legendBytes;
                 }
