@@ -329,14 +329,14 @@ namespace Pollux
         }
 
         /// <summary>
-        /// In surface mode, clicking an edge toggles it in or out of the last surface in
-        /// UserSurfaces. This assumes at least one surface exists, because Last throws on an empty
-        /// list.
+        /// In surface mode and while a new surface is drawn, clicking an edge toggles it in or out
+        /// of the last surface in UserSurfaces. This assumes at least one surface exists, because
+        /// Last throws on an empty list.
         /// </summary>
         private void UserEdge_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             EdgeModel edge = sender as EdgeModel;
-            if (e.PropertyName == "WasClicked" && VManager.Mode == PBMode.SurfaceMode)
+            if (e.PropertyName == "WasClicked" && (VManager.Mode == PBMode.SurfaceMode || VManager.Mode == PBMode.NewSurfaceMode))
             {
                 SurfaceModel lastSurface = UserSurfaces.Last();
                 if (lastSurface.SurfaceEdges.Contains(edge))

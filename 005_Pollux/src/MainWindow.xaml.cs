@@ -205,7 +205,7 @@ namespace Pollux
 
         private void DataManagerInput_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(DataManagerInput.CurrentFileName))
+            if (e.PropertyName == nameof(DataInput.CurrentFileName))
             {
                 var filename = DataManager.Instance.Input.CurrentFileName;
                 // An empty file name means the project has never been saved. Save uses the same
@@ -223,7 +223,7 @@ namespace Pollux
             // This keeps the radio buttons in sync when the norm is changed from elsewhere, for
             // example by loading a file. A button is only set when it is unchecked, which avoids
             // needlessly raising Checked again.
-            if (e.PropertyName == nameof(DataManagerInput.CurrentNorm))
+            if (e.PropertyName == nameof(DataInput.CurrentNorm))
             {
                 if (DataManager.Instance.Input.CurrentNorm.Type == NormType.EUROCODE)
                 {
@@ -1932,7 +1932,7 @@ namespace Pollux
         /// </summary>
         private void AddLoadToSelected_Click(object sender, RoutedEventArgs e)
         {
-            if (chkLastfallanzeigeAktiv.IsChecked != true)
+            if (chkLastfallanzeigeAktiv.IsChecked != true || ViewManager.Instance.CurrentSystemDisplayLastfall == null)
             {
                 MessageBox.Show("Um Lasten über die Toolbar hinzuzufügen, müssen Sie zuerst die Checkbox \"Lastfallanzeige aktiv\" aktivieren und den Lastfall auswählen, zu dem eine Last hinzugefügt werden soll", "Last hinzufügen", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;

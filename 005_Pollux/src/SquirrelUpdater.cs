@@ -31,7 +31,7 @@ namespace Pollux
         public void DoUpdate()
         {
             //Only checking for updates in the full version
-            if (LicenseHandler.LicenseType != LicenseType.Full)
+            if (LicenseHandler.LicenseType != global::Util.PolluxLicenseType.Full)
                 return;
 
             //Cancelling the update process if there is no internet connection

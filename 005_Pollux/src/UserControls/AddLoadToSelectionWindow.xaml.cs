@@ -12,13 +12,9 @@ namespace Pollux.UserControls
     /// <summary>
     /// Interaktionslogik für AddLoadToSelectionWindow.xaml
     /// </summary>
-    public partial class AddLoadToSelectionWindow : System.Windows.Window
+    public partial class AddLoadToSelectionWindow : System.Windows.Window, INotifyPropertyChanged
     {
         #region PropertyChanged handling
-        /// <summary>
-        /// AddLoadToSelectionWindow does not declare INotifyPropertyChanged, so WPF bindings do not
-        /// subscribe to this event and values set in code may not reach the text boxes.
-        /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
         public virtual void OnPropertyChanged(string name, object newValue = null)
         {

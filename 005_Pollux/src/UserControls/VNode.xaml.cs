@@ -39,6 +39,8 @@ namespace Pollux.UserControls
         /// </summary>
         private void VNode_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
+            // A load can only be added to the load case shown in the system view.
+            MenuAddLoadItem.IsEnabled = ViewManager.Instance.CurrentSystemDisplayLastfall != null;
             // Ist kein anderes Objekt ausgewählt?
             if (SelectionHandler.SelectionHandler.SelectedObjects.Count == 0 || (SelectionHandler.SelectionHandler.SelectedObjects.Count == 1 && SelectionHandler.SelectionHandler.SelectedObjects[0] == mViewModel.ParentModel))
             {

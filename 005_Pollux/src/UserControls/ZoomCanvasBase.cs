@@ -8,7 +8,7 @@ namespace Pollux.UserControls
     using System.Windows;
     using System.Windows.Controls;
 
-    using Util;
+    using global::Util;
 
     class ZoomCanvasBase : Canvas
     {

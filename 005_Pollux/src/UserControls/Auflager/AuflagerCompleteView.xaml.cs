@@ -1,7 +1,6 @@
 using CentralDataManager;
 using DataModel;
 using DocWriter;
-using ImageCreator;
 using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
