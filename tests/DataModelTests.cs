@@ -13,18 +13,6 @@ namespace Pollux.Tests
     [Collection("Model")]
     public class DataModelTests
     {
-        private static void ResetAll()
-        {
-            NodeModel.ResetID();
-            EdgeModel.ResetID();
-            HoleModel.ResetID();
-            SurfaceModel.ResetID();
-            SpringModel.ResetID();
-            BeamModel.ResetID();
-            Lastfall.ResetID();
-            LastfallKombination.ResetID();
-            SurfaceModel.MasterBetonDaten = new BetonDaten();
-        }
 
         private static NodeModel Node(double x, double y)
         {
@@ -62,7 +50,7 @@ namespace Pollux.Tests
         [Fact]
         public void SaveAndLoad_GivesBackTheSameModel()
         {
-            ResetAll();
+            TestSlab.Reset();
             CultureInfo culture = Globals.CurrentCulture;
             Globals.CurrentCulture = new CultureInfo("de-DE");
             try
@@ -100,7 +88,7 @@ namespace Pollux.Tests
                     new List<EdgeModel> { e1, e2, e3, e4 }, new List<HoleModel> { hole }, new List<SurfaceModel> { master, surface },
                     new List<Lastfall> { eigengewicht, schnee }, new List<LastfallKombination> { kombination }).ToString();
 
-                ResetAll();
+                TestSlab.Reset();
                 // Loaded in the order and with the relinking of MainViewModel.DeserializeFromXML.
                 XElement root = XElement.Parse(saved);
                 var nodeSprings = Load(root, "NodeSprings", "Spring", x => { var s = new SpringModel(); s.DeserializeFromXML(x); return s; });
@@ -153,7 +141,7 @@ namespace Pollux.Tests
         [Fact]
         public void Registries_RejectAUsedIDAndContinuePastASetID()
         {
-            ResetAll();
+            TestSlab.Reset();
             AssertRegistry(() => new NodeModel(), n => n.ID, (n, id) => n.ID = id);
             AssertRegistry(() => new EdgeModel(), e => e.ID, (e, id) => e.ID = id);
             AssertRegistry(() => new SpringModel(), s => s.ID, (s, id) => s.ID = id);
@@ -169,7 +157,7 @@ namespace Pollux.Tests
         [Fact]
         public void Lastfall_MasterIsNeverEmptyAndOnlyPermanentCasesCarrySelfWeight()
         {
-            ResetAll();
+            TestSlab.Reset();
             var lastfall = new Lastfall();
             Assert.True(lastfall.IsEmpty());
             lastfall.IstMasterlastfall = true;
@@ -191,7 +179,7 @@ namespace Pollux.Tests
         [InlineData("Windlast", LastfallArten.Sonstige)]
         public void Lastfall_MapsOldOrUnknownSavedTypes(string typ, LastfallArten expected)
         {
-            ResetAll();
+            TestSlab.Reset();
             var lastfall = new Lastfall();
             lastfall.DeserializeFromXML(new XElement("Lastfall", new XElement("Typ", typ)));
             Assert.Equal(expected, lastfall.LastfallArt);
@@ -200,7 +188,7 @@ namespace Pollux.Tests
         [Fact]
         public void Surface_OutlineCheckAndPointLookup()
         {
-            ResetAll();
+            TestSlab.Reset();
             NodeModel a = Node(0, 0), b = Node(2, 0), c = Node(2, 2), d = Node(0, 2), far = Node(5, 5);
             var surface = new SurfaceModel();
             surface.SurfaceEdges.Add(Edge(a, b));

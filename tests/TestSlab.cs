@@ -37,6 +37,7 @@ namespace Pollux.Tests
             BeamModel.ResetID();
             Lastfall.ResetID();
             LastfallKombination.ResetID();
+            SurfaceModel.MasterBetonDaten = new BetonDaten();
         }
 
         /// <summary>
