@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using TriangleNet.Meshing;
 using TriangleNet.Topology;
+using Util;
 
 namespace CentralDataManager
 {
@@ -46,7 +47,7 @@ namespace CentralDataManager
             P0 = p0;
             P1 = p1;
             P2 = p2;
-            Centroid = new Point((p0.X + p1.X + p2.X) / 3, (p0.Y + p1.Y + p2.Y) / 3);
+            Centroid = HelperMethods.GetTriangleCenter(p0, p1, p2, 0, 0);
         }
 
         public int ID { get { return BaseTriangle.ID; } }

@@ -1,7 +1,7 @@
 namespace DataModel
 {
     /// <summary>
-    /// Marks the geometry elements of the plate (nodes, edges).
+    /// Marks the edges of the plate as geometry elements.
     /// </summary>
     public interface IPBElement
     {

@@ -35,13 +35,5 @@ namespace DataModel
 
         private Lastfall mCurrentLastfall;
         private double? mSicherheitsfaktor;
-
-        /// <summary>
-        /// Example: "1,35 x Eigengewicht".
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0} x {1}", Sicherheitsfaktor, CurrentLastfall?.Name);
-        }
     }
 }

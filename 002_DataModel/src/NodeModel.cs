@@ -11,7 +11,7 @@ namespace DataModel
     /// A plate node (coordinates in m) with its support, an optional spring and the point-load
     /// accumulator used during the analysis.
     /// </summary>
-    public class NodeModel : GeometryBase, IPBElement, IPolluxSaveElement
+    public class NodeModel : GeometryBase, IPolluxSaveElement
     {
         /// <summary>
         /// IDs must be unique: assigning a used ID throws; the old key is removed and nextID is

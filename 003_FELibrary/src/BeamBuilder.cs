@@ -18,9 +18,8 @@ namespace FELibrary
             List<BeamInput> beams = new List<BeamInput>();
             foreach (EdgeModel edge in CentralDataManager.DataManager.Instance.Input.UserEdges)
             {
-                if (edge.HasBeamOrSpring && edge.BeamOrSpring is BeamModel)
+                if (edge.BeamOrSpring is BeamModel beam)
                 {
-                    BeamModel beam = edge.BeamOrSpring as BeamModel;
                     // A in cm², Iy in cm⁴. The rectangle with the same A and Iy (exact for a plain
                     // beam, the only shape known for free input) gives Iz and the torsion constant.
                     double area = beam.A / 1e4;

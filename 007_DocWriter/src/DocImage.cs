@@ -36,7 +36,6 @@ namespace DocWriter
         public object LastfallOrLfk { get; set; }
         public LFKResultDisplayUnit DisplayUnit { get; set; }
         public ResultVisualizationType ResultVisualization { get; set; }
-        public LoadVisualizationType LoadVisualization { get; set; }
         public AxisType Axis { get; set; }
         public SupportImageValueDisplayType SupportDisplay { get; set; }
 
@@ -133,7 +132,6 @@ namespace DocWriter
                           new XElement("Region", string.Join(";", new[] { Region.X, Region.Y, Region.Width, Region.Height }.Select(v => v.ToString(Globals.CurrentCulture)))),
                           new XElement("DisplayUnit", DisplayUnit.ToString()),
                           new XElement("ResultVisualization", ResultVisualization.ToString()),
-                          new XElement("LoadVisualization", LoadVisualization.ToString()),
                           new XElement("Axis", Axis.ToString()),
                           new XElement("SupportDisplay", SupportDisplay.ToString()));
             if (LastfallOrLfk is LastfallKombination)
@@ -158,7 +156,6 @@ namespace DocWriter
             Region = new Rect(region[0], region[1], region[2], region[3]);
             DisplayUnit = (LFKResultDisplayUnit)Enum.Parse(typeof(LFKResultDisplayUnit), root.Element("DisplayUnit").Value);
             ResultVisualization = (ResultVisualizationType)Enum.Parse(typeof(ResultVisualizationType), root.Element("ResultVisualization").Value);
-            LoadVisualization = (LoadVisualizationType)Enum.Parse(typeof(LoadVisualizationType), root.Element("LoadVisualization").Value);
             Axis = (AxisType)Enum.Parse(typeof(AxisType), root.Element("Axis").Value);
             SupportDisplay = (SupportImageValueDisplayType)Enum.Parse(typeof(SupportImageValueDisplayType), root.Element("SupportDisplay").Value);
             DataInput input = DataManager.Instance.Input;

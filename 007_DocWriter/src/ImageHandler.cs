@@ -15,7 +15,8 @@ namespace DocWriter
 
         /// <summary>
         /// Draws the picture at once and adds it. With wholeSystem the region is the bounding box
-        /// of all nodes, taken anew at each drawing.
+        /// of all nodes, taken anew at each drawing. loadVisualization is not kept, since ImageBuilder
+        /// draws loads one way only.
         /// </summary>
         public static void AddImage(bool wholeSystem, Rect region, DocImageType type, object lastfallOrLfk, LFKResultDisplayUnit displayUnit,
             ResultVisualizationType resultVisualization, LoadVisualizationType loadVisualization, bool isAutomaticImage = false,
@@ -29,7 +30,6 @@ namespace DocWriter
                 LastfallOrLfk = lastfallOrLfk,
                 DisplayUnit = displayUnit,
                 ResultVisualization = resultVisualization,
-                LoadVisualization = loadVisualization,
                 IsAutomaticImage = isAutomaticImage,
                 Axis = axis,
                 SupportDisplay = supportDisplay

@@ -43,17 +43,17 @@ namespace DxfImport
         private readonly List<DxfEntity> entities = new List<DxfEntity>();
         private readonly Dictionary<string, DxfBlock> blocks = new Dictionary<string, DxfBlock>(StringComparer.OrdinalIgnoreCase);
 
-        public string FileName { get; private set; }
+        public string FileName { get; }
 
         /// <summary>
         /// Layer names by layer key, filled by UpdateLayerCounts.
         /// </summary>
-        public Dictionary<int, string> LayerNames { get; private set; } = new Dictionary<int, string>();
+        public Dictionary<int, string> LayerNames { get; } = new Dictionary<int, string>();
 
         /// <summary>
         /// Number of points and lines per layer key (same keys as LayerNames), filled by UpdateLayerCounts.
         /// </summary>
-        public Dictionary<int, int> LayerElementCounts { get; private set; } = new Dictionary<int, int>();
+        public Dictionary<int, int> LayerElementCounts { get; } = new Dictionary<int, int>();
 
         public DxfImporter(string fileName)
         {

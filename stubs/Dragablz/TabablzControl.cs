@@ -1,5 +1,4 @@
 // Stand-in for Dragablz (TabablzControl, AddLocationHint): a plain TabControl without tab dragging.
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -8,7 +7,7 @@ using System.Windows.Markup;
 
 namespace Dragablz
 {
-    public enum AddLocationHint { First, Last }
+    public enum AddLocationHint { First }
 
     public class TabablzControl : TabControl
     {
@@ -19,15 +18,12 @@ namespace Dragablz
         public int FixedHeaderCount { get; set; }
 
         /// <summary>
-        /// Adds <paramref name="item"/> to the TabablzControl whose Items hold the tab item
-        /// <paramref name="nearItem"/>: at the front for First, at the end for Last.
+        /// Adds <paramref name="item"/> at the front of the TabablzControl whose Items hold the tab
+        /// item <paramref name="nearItem"/>.
         /// </summary>
         public static void AddItem(object item, object nearItem, AddLocationHint addLocationHint)
         {
-            var owner = ItemsControl.ItemsControlFromItemContainer(nearItem as DependencyObject) as TabablzControl;
-            if (owner == null)
-                throw new ArgumentException("The item is in no TabablzControl.", nameof(nearItem));
-            owner.Items.Insert(addLocationHint == AddLocationHint.First ? 0 : owner.Items.Count, item);
+            ItemsControl.ItemsControlFromItemContainer((DependencyObject)nearItem).Items.Insert(0, item);
         }
     }
 }

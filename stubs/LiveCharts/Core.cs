@@ -34,7 +34,7 @@ namespace LiveCharts
     {
     }
 
-    public enum LegendLocation { None, Top, Right }
+    public enum LegendLocation { Top, Right }
 }
 
 namespace LiveCharts.Defaults
@@ -42,7 +42,7 @@ namespace LiveCharts.Defaults
     /// <summary>
     /// Line colours for series that set no Stroke, taken in turn by series index.
     /// </summary>
-    public static class DefaultPalette
+    internal static class DefaultPalette
     {
         private static readonly Brush[] mBrushes = { Brushes.SteelBlue, Brushes.IndianRed, Brushes.SeaGreen, Brushes.DarkOrange, Brushes.MediumPurple };
 
@@ -58,11 +58,11 @@ namespace LiveCharts.Configurations
     /// <summary>
     /// Maps one entry of an <see cref="IChartValues"/> to the number that is plotted.
     /// </summary>
-    public static class ValueMapper
+    internal static class ValueMapper
     {
         public static double ToDouble(object value)
         {
-            return value == null ? double.NaN : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
         }
     }
 }

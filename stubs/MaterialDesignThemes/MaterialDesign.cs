@@ -79,12 +79,8 @@ namespace MaterialDesignThemes.Wpf
             get => mMessageQueue;
             set
             {
-                if (mMessageQueue != null)
-                    mMessageQueue.MessageEnqueued -= MessageQueue_MessageEnqueued;
                 mMessageQueue = value;
-                if (mMessageQueue != null)
-                    mMessageQueue.MessageEnqueued += MessageQueue_MessageEnqueued;
-                ShowNext();
+                mMessageQueue.MessageEnqueued += MessageQueue_MessageEnqueued;
             }
         }
 
@@ -100,7 +96,7 @@ namespace MaterialDesignThemes.Wpf
         private void ShowNext()
         {
             mTimer.Stop();
-            if (mMessageQueue != null && mMessageQueue.TryDequeue(out object message))
+            if (mMessageQueue.TryDequeue(out object message))
             {
                 mMessage.Content = message;
                 Visibility = Visibility.Visible;
@@ -116,7 +112,8 @@ namespace MaterialDesignThemes.Wpf
     }
 
     /// <summary>
-    /// Hint of an input element: shown as its tooltip and, in an empty TextBox, as grey text.
+    /// Hint of a TextBox: shown as its tooltip (the boxes are bound to numbers, so they are seldom
+    /// empty) and, while it is empty, as grey text.
     /// </summary>
     public static class HintAssist
     {
@@ -135,10 +132,8 @@ namespace MaterialDesignThemes.Wpf
 
         private static void OnHintChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is FrameworkElement element)
-                element.ToolTip = e.NewValue;
-            if (!(d is TextBox box))
-                return;
+            var box = (TextBox)d;
+            box.ToolTip = e.NewValue;
             if (e.OldValue == null)
             {
                 box.Loaded += (s, a) => AttachAdorner(box);
@@ -192,7 +187,7 @@ namespace MaterialDesignThemes.Wpf
     public class DialogHost : ContentControl
     {
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
-            nameof(IsOpen), typeof(bool), typeof(DialogHost), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            nameof(IsOpen), typeof(bool), typeof(DialogHost), new PropertyMetadata(false));
         public static readonly DependencyProperty DialogContentProperty = DependencyProperty.Register(
             nameof(DialogContent), typeof(object), typeof(DialogHost), new PropertyMetadata(null, OnDialogContentChanged));
 

@@ -52,20 +52,19 @@ namespace Parago.Windows
         /// <summary>
         /// Runs <paramref name="operation"/> on a worker thread (STA, so it may build WPF objects)
         /// and returns when it has finished. Like a modal dialog, the owner is disabled meanwhile;
-        /// on a UI thread the dispatcher keeps running, so the operation may Invoke onto it. An
-        /// exception of the operation is rethrown here with its stack trace.
+        /// the dispatcher of the calling UI thread keeps running, so the operation may Invoke onto
+        /// it. An exception of the operation is rethrown here with its stack trace.
         /// </summary>
         public static void Execute(Window owner, string label, Action operation, ProgressDialogSettings settings, string windowTitle)
         {
             logger.Info(windowTitle + " " + label);
-            bool ownerWasEnabled = owner != null && owner.IsEnabled;
-            if (owner != null)
-                owner.IsEnabled = false;
+            bool ownerWasEnabled = owner.IsEnabled;
+            owner.IsEnabled = false;
             try
             {
                 Exception error = null;
-                Dispatcher dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
-                DispatcherFrame frame = dispatcher != null ? new DispatcherFrame() : null;
+                Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+                var frame = new DispatcherFrame();
                 var worker = new Thread(() =>
                 {
                     try
@@ -78,21 +77,19 @@ namespace Parago.Windows
                     }
                     finally
                     {
-                        dispatcher?.BeginInvoke(DispatcherPriority.Send, new Action(() => frame.Continue = false));
+                        dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() => frame.Continue = false));
                     }
                 }) { IsBackground = true, Name = windowTitle };
                 worker.SetApartmentState(ApartmentState.STA);
                 worker.Start();
-                if (frame != null)
-                    Dispatcher.PushFrame(frame);
+                Dispatcher.PushFrame(frame);
                 worker.Join();
                 if (error != null)
                     ExceptionDispatchInfo.Capture(error).Throw();
             }
             finally
             {
-                if (owner != null)
-                    owner.IsEnabled = ownerWasEnabled;
+                owner.IsEnabled = ownerWasEnabled;
             }
         }
     }

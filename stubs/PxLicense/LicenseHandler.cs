@@ -3,7 +3,7 @@ using Util;
 
 namespace PxLicense
 {
-    public enum LicenseState { Valid, NoLicense, Expired }
+    public enum LicenseState { Valid, NoLicense }
 
     /// <summary>
     /// No licence can be installed or validated in this build: there is no key, setting or date
@@ -24,17 +24,12 @@ namespace PxLicense
             return LicenseState.NoLicense;
         }
 
+        /// <summary>
+        /// Called only for a state other than Valid, which here is always NoLicense.
+        /// </summary>
         public string GetErrorMessageForLicenseState(LicenseState state)
         {
-            switch (state)
-            {
-                case LicenseState.Valid:
-                    return "Die Lizenz ist gültig.";
-                case LicenseState.Expired:
-                    return "Die Lizenz ist abgelaufen. Das Programm wird beendet.";
-                default:
-                    return "Es wurde keine gültige Lizenz gefunden. Das Programm wird beendet.";
-            }
+            return "Es wurde keine gültige Lizenz gefunden. Das Programm wird beendet.";
         }
     }
 }

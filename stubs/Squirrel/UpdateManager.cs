@@ -50,8 +50,8 @@ namespace Squirrel
         /// The callbacks answer installer events (install, update, obsolete, uninstall, first run
         /// after install). This build is never started by an installer, so none of them runs.
         /// </summary>
-        public static void HandleEvents(Action<Version> onInitialInstall = null, Action<Version> onAppUpdate = null,
-            Action<Version> onAppObsoleted = null, Action<Version> onAppUninstall = null, Action onFirstRun = null)
+        public static void HandleEvents(Action<Version> onInitialInstall, Action<Version> onAppUpdate,
+            Action<Version> onAppObsoleted, Action<Version> onAppUninstall, Action onFirstRun)
         {
         }
     }

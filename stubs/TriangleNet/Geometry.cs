@@ -90,15 +90,10 @@ namespace TriangleNet.Geometry
         }
 
         /// <summary>
-        /// Adds a segment; with insert = true its end vertices are added too, if not yet present.
+        /// Adds a segment; insert changes nothing, as the mesher takes the end vertices of every segment anyway.
         /// </summary>
-        public void Add(Segment segment, bool insert = false)
+        public void Add(Segment segment, bool insert)
         {
-            if (insert)
-            {
-                if (!Points.Contains(segment.A)) Points.Add(segment.A);
-                if (!Points.Contains(segment.B)) Points.Add(segment.B);
-            }
             Segments.Add(segment);
         }
     }

@@ -39,7 +39,7 @@ namespace TriangleNet.Meshing
         public IMesh Triangulate(Polygon polygon, ConstraintOptions options, QualityOptions quality)
         {
             Mesh mesh = new Mesh(polygon);
-            if (quality != null) mesh.Refine(quality, false);
+            mesh.Refine(quality, false);
             return mesh;
         }
     }

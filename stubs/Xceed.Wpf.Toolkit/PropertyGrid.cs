@@ -15,7 +15,7 @@ using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 namespace Xceed.Wpf.Toolkit.PropertyGrid.Attributes
 {
     /// <summary>
-    /// Position of a property in the grid; properties without it come last.
+    /// Position of a property in the grid.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class PropertyOrderAttribute : Attribute
@@ -32,10 +32,10 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Attributes
 namespace Xceed.Wpf.Toolkit.PropertyGrid
 {
     /// <summary>
-    /// Lists the browsable public properties of <see cref="SelectedObject"/> by PropertyOrder, each
-    /// with its DisplayName and an editor bound two-way to it: a CheckBox for bool, a ComboBox for
+    /// Lists the public properties of <see cref="SelectedObject"/> by PropertyOrder, each with its
+    /// DisplayName and an editor bound two-way to it: a CheckBox for bool, a ComboBox for
     /// enums and a TextBox (numbers in the current culture) for the rest. The Description of the
-    /// property being edited is shown below the list and as tooltip.
+    /// property being edited is shown below the list.
     /// </summary>
     public class PropertyGrid : UserControl
     {
@@ -67,23 +67,15 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         private void BuildRows()
         {
-            mRows.Children.Clear();
-            mRows.RowDefinitions.Clear();
-            mDescription.Text = null;
-            if (mSelectedObject == null)
-                return;
-
             var properties = TypeDescriptor.GetProperties(mSelectedObject).Cast<PropertyDescriptor>()
-                .Where(p => p.IsBrowsable)
-                .OrderBy(p => (p.Attributes[typeof(PropertyOrderAttribute)] as PropertyOrderAttribute)?.Order ?? int.MaxValue)
+                .OrderBy(p => ((PropertyOrderAttribute)p.Attributes[typeof(PropertyOrderAttribute)]).Order)
                 .ThenBy(p => p.DisplayName);
             foreach (PropertyDescriptor property in properties)
             {
                 int row = mRows.RowDefinitions.Count;
                 mRows.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                var name = new TextBlock { Text = property.DisplayName, ToolTip = property.Description, Margin = new Thickness(2, 4, 8, 4), VerticalAlignment = VerticalAlignment.Center };
+                var name = new TextBlock { Text = property.DisplayName, Margin = new Thickness(2, 4, 8, 4), VerticalAlignment = VerticalAlignment.Center };
                 FrameworkElement editor = CreateEditor(property);
-                editor.ToolTip = property.Description;
                 editor.Margin = new Thickness(2);
                 editor.GotKeyboardFocus += (s, e) => mDescription.Text = property.DisplayName + "\n" + property.Description;
                 Grid.SetRow(name, row);
@@ -96,26 +88,21 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         private FrameworkElement CreateEditor(PropertyDescriptor property)
         {
-            var binding = new Binding(property.Name)
-            {
-                Source = mSelectedObject,
-                Mode = property.IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay,
-                ConverterCulture = CultureInfo.CurrentCulture
-            };
+            var binding = new Binding(property.Name) { Source = mSelectedObject, ConverterCulture = CultureInfo.CurrentCulture };
             if (property.PropertyType == typeof(bool))
             {
-                var checkBox = new CheckBox { IsEnabled = !property.IsReadOnly, VerticalAlignment = VerticalAlignment.Center };
+                var checkBox = new CheckBox { VerticalAlignment = VerticalAlignment.Center };
                 checkBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
                 return checkBox;
             }
             if (property.PropertyType.IsEnum)
             {
                 // Distinct: an enum name that aliases another value would show twice.
-                var comboBox = new ComboBox { IsEnabled = !property.IsReadOnly, ItemsSource = Enum.GetValues(property.PropertyType).Cast<object>().Distinct().ToList() };
+                var comboBox = new ComboBox { ItemsSource = Enum.GetValues(property.PropertyType).Cast<object>().Distinct().ToList() };
                 comboBox.SetBinding(Selector.SelectedItemProperty, binding);
                 return comboBox;
             }
-            var textBox = new TextBox { IsReadOnly = property.IsReadOnly };
+            var textBox = new TextBox();
             textBox.SetBinding(TextBox.TextProperty, binding);
             return textBox;
         }
