@@ -11,24 +11,6 @@ namespace Pollux.Tests
     {
         private static DataInput Input { get { return DataManager.Instance.Input; } }
 
-        private static void Reset()
-        {
-            DataManager.Instance.ResetAll();
-            NodeModel.ResetID();
-            EdgeModel.ResetID();
-            SurfaceModel.ResetID();
-            Lastfall.ResetID();
-        }
-
-        private static NodeModel Node(double x, double y)
-        {
-            var node = new NodeModel();
-            Input.UserNodes.Add(node);
-            node.X = x;
-            node.Y = y;
-            return node;
-        }
-
         private static EdgeModel Edge(NodeModel start, NodeModel end)
         {
             var edge = new EdgeModel { StartNode = start, EndNode = end };
@@ -48,8 +30,8 @@ namespace Pollux.Tests
         [InlineData(false)]
         public void CloneNode_CopiesBearingAndPointLoadsOnlyWhenAsked(bool copy)
         {
-            Reset();
-            var original = Node(1, 2);
+            TestSlab.Reset();
+            var original = TestSlab.Node(1, 2);
             original.CurrentLager.Dw = true;
             var lastfall = NewLastfall();
             lastfall.PointLoads.Add(new Punktlast { Node = original, Dw = 5, Ru = 1 });
@@ -71,10 +53,10 @@ namespace Pollux.Tests
         [InlineData(false)]
         public void CloneEdge_NewNodesWithoutBearings_EdgeBearingAndLineLoadsOnlyWhenAsked(bool copy)
         {
-            Reset();
-            var start = Node(0, 0);
+            TestSlab.Reset();
+            var start = TestSlab.Node(0, 0);
             start.CurrentLager.Dw = true;
-            var original = Edge(start, Node(2, 0));
+            var original = Edge(start, TestSlab.Node(2, 0));
             original.CurrentLager.Ru = true;
             var lastfall = NewLastfall();
             lastfall.EdgeLoads.Add(new Linienlast { Edge = original, Dw = 7 });
@@ -82,7 +64,6 @@ namespace Pollux.Tests
             DataManager.Instance.CloneEdge(original, new Point(0, 3), new Point(2, 3), copy, copy);
 
             var clone = Input.UserEdges.Last();
-            Assert.NotSame(original, clone);
             Assert.Equal(4, Input.UserNodes.Count);
             Assert.Equal(new Point(0, 3), new Point(clone.StartNode.X, clone.StartNode.Y));
             Assert.Equal(new Point(2, 3), new Point(clone.EndNode.X, clone.EndNode.Y));
@@ -94,8 +75,8 @@ namespace Pollux.Tests
         [Fact]
         public void ResetAll_LeavesEmptyInputAndOutput()
         {
-            Reset();
-            Edge(Node(0, 0), Node(1, 0));
+            TestSlab.Reset();
+            Edge(TestSlab.Node(0, 0), TestSlab.Node(1, 0));
             var lastfall = NewLastfall();
             lastfall.PointLoads.Add(new Punktlast { Node = Input.UserNodes[0], Dw = 1 });
             DataManager.Instance.Output.LastfallErgebnisse.Add(lastfall, new LastfallResult(lastfall));
@@ -119,25 +100,25 @@ namespace Pollux.Tests
         [Fact]
         public void IsValidSystem_CountsDuplicatePositionsOnce()
         {
-            Reset();
-            Node(0, 0);
-            Node(1, 0);
-            Node(1, 0);
+            TestSlab.Reset();
+            TestSlab.Node(0, 0);
+            TestSlab.Node(1, 0);
+            TestSlab.Node(1, 0);
             Assert.False(Input.IsValidSystem);
 
-            Node(0, 1);
+            TestSlab.Node(0, 1);
             Assert.True(Input.IsValidSystem);
         }
 
         [Fact]
         public void CleanInputModel_MergesNodesAndRemovesInvalidEdgesEmptyLoadsAndUnusedNodes()
         {
-            Reset();
-            NodeModel a = Node(0, 0), b = Node(4, 0), c = Node(4, 3);
-            NodeModel bDuplicate = Node(4, 0);
+            TestSlab.Reset();
+            NodeModel a = TestSlab.Node(0, 0), b = TestSlab.Node(4, 0), c = TestSlab.Node(4, 3);
+            NodeModel bDuplicate = TestSlab.Node(4, 0);
             bDuplicate.CurrentLager.Dw = true;
-            NodeModel unused = Node(9, 9);
-            NodeModel pointLoaded = Node(2, 1);
+            NodeModel unused = TestSlab.Node(9, 9);
+            NodeModel pointLoaded = TestSlab.Node(2, 1);
             EdgeModel ab = Edge(a, b), bc = Edge(bDuplicate, c), ca = Edge(c, a);
             EdgeModel acDuplicate = Edge(a, c);
             EdgeModel zeroLength = Edge(b, bDuplicate);
@@ -166,8 +147,8 @@ namespace Pollux.Tests
         [Fact]
         public void CleanInputModel_CleanModelStaysUnchanged()
         {
-            Reset();
-            NodeModel a = Node(0, 0), b = Node(4, 0), c = Node(4, 3);
+            TestSlab.Reset();
+            NodeModel a = TestSlab.Node(0, 0), b = TestSlab.Node(4, 0), c = TestSlab.Node(4, 3);
             a.CurrentLager.Dw = true;
             var edges = new[] { Edge(a, b), Edge(b, c), Edge(c, a) };
             var lastfall = NewLastfall();

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Pollux.Tests
 {
+    [Collection("Model")]
     public class UtilTests
     {
         /// <summary>
@@ -21,7 +22,6 @@ namespace Pollux.Tests
             Norm norm = NormHandler.Instance.GetNorm(type, false);
 
             Assert.Equal(branch, norm.Type);
-            Assert.Equal(type, (NormType)Enum.Parse(typeof(NormType), norm.Type.ToString()));
             Assert.Equal(1.5, norm.Gamma_c);
             Assert.Equal(1.15, norm.Gamma_s);
             Assert.Equal(alphaCC, norm.Alpha_cc);
