@@ -141,5 +141,24 @@ namespace Pollux.Tests
             var knoten = Output.LastfallErgebnisse[slab.Lastfall].OOFEMResult.NodeResults.Values;
             Assert.Equal(-TotalLoad, knoten.Sum(n => n.Dof3.Reaction) * 1000, 1);
         }
+
+        [Fact]
+        public void SmoothedMesh_KeepsEveryInputVertex_NoTriangleTurnsOver()
+        {
+            var slab = TestSlab.Build();
+            var innen = TestSlab.Node(1.3, 2.7);
+
+            Assert.True(TestSlab.Calculate());
+
+            // Nodes and the equally spaced split points of the edges stay where they were put.
+            var input = slab.Nodes.Append(innen).Select(n => new Point(n.X, n.Y)).Concat(slab.Edges.SelectMany(e => Enumerable.Range(1, e.SegmentInnerVertices.Count)
+                .Select(i => new Point(e.StartNode.X, e.StartNode.Y) + new System.Windows.Vector(e.EndNode.X - e.StartNode.X, e.EndNode.Y - e.StartNode.Y) * i / (e.SegmentInnerVertices.Count + 1)))).ToList();
+            var mesh = Output.TriangleResult.CurrentMesh;
+            Assert.All(input, p => Assert.Contains(mesh.Vertices, v => Math.Abs(v.X - p.X) < 1e-9 && Math.Abs(v.Y - p.Y) < 1e-9));
+            Assert.True(mesh.Vertices.Count > input.Count);
+            var areas = Output.TriangleResult.CurrentTriangles.Values.Select(t => System.Windows.Vector.CrossProduct(t.P1 - t.P0, t.P2 - t.P0) / 2).ToList();
+            Assert.All(areas, a => Assert.True(a > 0));
+            Assert.Equal(TestSlab.Span * TestSlab.Width, areas.Sum(), 9);
+        }
     }
 }

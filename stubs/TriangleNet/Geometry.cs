@@ -15,8 +15,8 @@ namespace TriangleNet.Geometry
             Y = y;
         }
 
-        public double X { get; }
-        public double Y { get; }
+        public double X { get; internal set; }
+        public double Y { get; internal set; }
     }
 
     /// <summary>

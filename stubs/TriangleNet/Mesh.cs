@@ -16,8 +16,13 @@ namespace TriangleNet
     {
         private readonly List<Vertex> vertices = new List<Vertex>();
         private readonly List<Triangle> triangles = new List<Triangle>();
-        private readonly HashSet<(Vertex, Vertex)> segments = new HashSet<(Vertex, Vertex)>();
+        internal readonly HashSet<(Vertex, Vertex)> segments = new HashSet<(Vertex, Vertex)>();
         private Triangle last;
+
+        /// <summary>
+        /// Number of input vertices; they come first in Vertices.
+        /// </summary>
+        internal int InputCount;
 
         public ICollection<Vertex> Vertices { get { return vertices; } }
         public ICollection<Triangle> Triangles { get { return triangles; } }
@@ -91,6 +96,7 @@ namespace TriangleNet
             Finish();
             // Input vertices are kept even if no triangle uses them, so their IDs stay in insertion order.
             vertices.AddRange(input);
+            InputCount = input.Count;
             vertices.AddRange(steiner.Distinct().Where(v => !seen.Contains(v) && v.Tri != null && !v.Tri.Dead));
             for (int i = 0; i < vertices.Count; i++) vertices[i].ID = i;
         }
@@ -131,7 +137,7 @@ namespace TriangleNet
             return Orient(t.v[0], t.v[1], t.v[2]) / 2;
         }
 
-        private static double Orient(Point a, Point b, Point c)
+        internal static double Orient(Point a, Point b, Point c)
         {
             return (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
         }
@@ -198,7 +204,7 @@ namespace TriangleNet
         /// <summary>
         /// Triangles around vertex a, counter-clockwise first, then clockwise from the start if the fan is open.
         /// </summary>
-        private List<Triangle> Around(Vertex a)
+        internal List<Triangle> Around(Vertex a)
         {
             var list = new List<Triangle>();
             if (a.Tri == null || a.Tri.Dead) a.Tri = triangles.FirstOrDefault(t => !t.Dead && t.v.Contains(a));

@@ -88,7 +88,7 @@ namespace Pollux.UserControls.Auflager
             // Selected properties.
             this.DataContext = this;
 
-            cb_SelectedAxis.ItemsSource = Enum.GetValues(typeof(AxisType)).Cast<AxisType>();
+            cb_SelectedAxis.ItemsSource = Enum.GetValues(typeof(AxisType)).Cast<AxisType>().Distinct();
 
             var MSQ = new SnackbarMessageQueue(TimeSpan.FromMilliseconds(1500));
             PolluxSnackbar.MessageQueue = MSQ;

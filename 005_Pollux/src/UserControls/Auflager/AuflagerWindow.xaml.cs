@@ -126,8 +126,8 @@ namespace Pollux.UserControls.Auflager
             // collections all resolve against this window.
             this.DataContext = this;
 
-            // The axis combo is filled from every AxisType value instead of through a binding.
-            cb_SelectedAxis.ItemsSource = Enum.GetValues(typeof(AxisType)).Cast<AxisType>();
+            // The axis combo is filled from each AxisType value once (aliases share a value) instead of through a binding.
+            cb_SelectedAxis.ItemsSource = Enum.GetValues(typeof(AxisType)).Cast<AxisType>().Distinct();
         }
 
         #endregion
