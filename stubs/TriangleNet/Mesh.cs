@@ -142,7 +142,7 @@ namespace TriangleNet
             return (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
         }
 
-        private static double Dot(Point a, Point b, Point c)
+        internal static double Dot(Point a, Point b, Point c)
         {
             return (b.X - a.X) * (c.X - a.X) + (b.Y - a.Y) * (c.Y - a.Y);
         }

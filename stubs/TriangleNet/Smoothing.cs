@@ -41,8 +41,7 @@ namespace TriangleNet.Smoothing
         {
             int i = System.Array.IndexOf(corners, v);
             Vertex b = corners[(i + 1) % 3], c = corners[(i + 2) % 3];
-            double baseLength2 = (c.X - b.X) * (c.X - b.X) + (c.Y - b.Y) * (c.Y - b.Y);
-            return Mesh.Orient(target, b, c) > 1e-6 * baseLength2;
+            return Mesh.Orient(target, b, c) > 1e-6 * Mesh.Dot(b, c, c);
         }
     }
 }
