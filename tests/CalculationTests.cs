@@ -83,11 +83,12 @@ namespace Pollux.Tests
             slab.Edges[0].BeamOrSpring = balken;
 
             // The 4 m beam edge is shorter than a split length of 5 m: it is halved, two Beam3d
-            // elements with five values each; charted are values 1, 6 and 9.
+            // elements with five values each; charted are values 1, 6 and 10, at 0, 2 and 4 m.
             Assert.True(TestSlab.Calculate(5));
 
             var chart = CDUtil.GetBeamResultForBeam(slab.Edges[0], slab.Kombination);
             Assert.Equal(3, chart.MyBeamChartValues.Count);
+            Assert.Equal(new[] { "0", "2", "4" }, chart.XAxisLabels);
             // Value 6 is the start of the second element, at midspan: sagging is negative, and so is
             // its bottom reinforcement.
             Assert.True(chart.MyBeamChartValues[1] < 0);

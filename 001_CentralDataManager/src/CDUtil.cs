@@ -79,10 +79,13 @@ namespace CentralDataManager
                         ergebnis.MyBeamChartValues.Add(item.My * 1000);
                     }
                 }
-                // A label is added for every result, including the skipped ones, so the label
-                // count equals the result count and may differ from the value count.
-                ergebnis.XAxisLabels.Add(System.Math.Round(meterCounter, 2).ToString()); //with meter
-                meterCounter += einTeil;
+                // A label is added for each charted value, one element length after the last, so
+                // labels and values line up index by index.
+                if (ergebnis.XAxisLabels.Count < ergebnis.AsmainBeamChartValues.Count)
+                {
+                    ergebnis.XAxisLabels.Add(System.Math.Round(meterCounter, 2).ToString()); //with meter
+                    meterCounter += einTeil;
+                }
             }
             return ergebnis;
         }
