@@ -78,7 +78,7 @@ namespace DataModel
         /// </summary>
         internal void Delete()
         {
-            EdgeID = 32;
+            EdgeID = -1;
             Edge = null;
         }
     }
