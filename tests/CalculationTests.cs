@@ -75,10 +75,36 @@ namespace Pollux.Tests
         }
 
         [Fact]
+        public void HeavyPlate_BothDirectionsNeedCompressionSteel_EachCarriesItsOwnExcessMoment_CompressionAreaAddedOnce()
+        {
+            var slab = TestSlab.Build();
+            // A 4 x 4.4 m plate on four line bearings: at its centre both design moments lie
+            // between 0.30 and 0.38 of d² fcd.
+            slab.Nodes[2].Y = slab.Nodes[3].Y = 4.4;
+            slab.Edges[0].CurrentLager.Dw = true;
+            slab.Edges[2].CurrentLager.Dw = true;
+            slab.Lastfall.BodyLoads[0].Dw = 160;
+
+            Assert.True(TestSlab.Calculate());
+
+            var mitte = Output.LFKErgebnisse[slab.Kombination].FEResult.FEElementResults[ElementAt(2, 2.2)];
+            // As = (0.3643 d fcd + (m - 0.296 d² fcd) / (d - d2)) / fyd in cm²/m for the design
+            // moment m = m_xx or m_yy plus |m_xy| [MNm/m]; d = 17 cm, d2 = 3 cm, C25/30.
+            double d = 0.17, fcd = 25 / 1.5, fyd = 500 / 1.15;
+            Func<double, double> bemessung = m => 10000 * (0.3643 * d * fcd + ((m + Math.Abs(mitte.mxy)) / 1000 - 0.296 * d * d * fcd) / (d - 0.03)) / fyd;
+            Assert.Equal(bemessung(mitte.mxx), mitte.As_u_x_zug, 1e-6);
+            Assert.Equal(bemessung(mitte.myy), mitte.As_u_y_zug, 1e-6);
+            // The top face has no moment: its tension areas are its compression areas, once.
+            Assert.True(mitte.As_o_x_druck > 0 && mitte.As_o_y_druck > 0);
+            Assert.Equal(mitte.As_o_x_druck, mitte.As_o_x_zug, 1e-9);
+            Assert.Equal(mitte.As_o_y_druck, mitte.As_o_y_zug, 1e-9);
+        }
+
+        [Fact]
         public void BeamOnEdge_ShorterThanTheSplitLength_GivesBeamChartValuesWithSaggingAtMidspan()
         {
             var slab = TestSlab.Build();
-            var balken = new BeamModel { A = 30 * 60, Iy = 30 * 60 * 60 * 60 / 12.0, BeamWidth = 30, BeamHeight = 60, BeamConcreteClass = Betonfestigkeiten.GetConcreteclassByName("C2530") };
+            var balken = new BeamModel { A = 30 * 60, Iy = 30 * 60 * 60 * 60 / 12.0, BeamWidth = 30, BeamHeight = 60, BewehrungsabstandUnten = 10, BeamConcreteClass = Betonfestigkeiten.GetConcreteclassByName("C2530") };
             TestSlab.Input.Beams.Add(balken);
             slab.Edges[0].BeamOrSpring = balken;
 
@@ -94,6 +120,34 @@ namespace Pollux.Tests
             Assert.True(chart.MyBeamChartValues[1] < 0);
             Assert.Equal(chart.MyBeamChartValues.Min(), chart.MyBeamChartValues[1]);
             Assert.True(chart.AsmainBeamChartValues[1] < 0);
+            // Sagging is designed with the bottom layer's depth d = 60 - 10 cm: the lever arm
+            // |My| / (As fyd) lies between 0.8 d and d.
+            double hebelarm = Math.Abs(chart.MyBeamChartValues[1]) / 1000 / (-chart.AsmainBeamChartValues[1] / 10000 * 500 / 1.15);
+            Assert.InRange(hebelarm, 0.8 * 0.5, 0.5);
+        }
+
+        [Fact]
+        public void NarrowBeamUnderALineLoad_CompressionRangeKeepsItsLeverArm_StrutFailureStaysUnderMinimumReinforcement()
+        {
+            var slab = TestSlab.Build();
+            TestSlab.Input.VerwendeMindestbewehrungBalken = true;
+            var balken = new BeamModel { A = 10 * 60, Iy = 10 * 60 * 60 * 60 / 12.0, BeamWidth = 10, BeamHeight = 60, BeamConcreteClass = Betonfestigkeiten.GetConcreteclassByName("C2530") };
+            TestSlab.Input.Beams.Add(balken);
+            slab.Edges[0].BeamOrSpring = balken;
+            slab.Lastfall.EdgeLoads.Add(new Linienlast { Edge = slab.Edges[0], Dw = 260 });
+
+            Assert.True(TestSlab.Calculate());
+
+            var werte = Output.LFKErgebnisse[slab.Kombination].FEResult.FEBeamResults[slab.Edges[0].ID].Results;
+            // The shear at the supports exceeds the strut resistance: -1 stays.
+            Assert.Equal(-1, werte.First().Asw);
+            Assert.Equal(-1, werte.Last().Asw);
+            // Where compression steel is needed (0.30 <= |My| / (b d² fcd) < 0.38, d = 55 cm), the
+            // excess moment is carried at d - d2 = 50 cm: the lever arm |My| / (As fyd) lies
+            // between 0.8 d and d - d2.
+            var druckbereich = werte.Where(w => !double.IsNaN(w.As_main) && Math.Abs(w.My) / (0.1 * 0.55 * 0.55 * 25 / 1.5) >= 0.30).ToList();
+            Assert.NotEmpty(druckbereich);
+            Assert.All(druckbereich, w => Assert.InRange(Math.Abs(w.My) / (w.As_main / 10000 * 500 / 1.15), 0.8 * 0.55, 0.5));
         }
 
         [Fact]
@@ -112,6 +166,28 @@ namespace Pollux.Tests
             var reaktionen = slab.Nodes.Select(n => CDUtil.GetReactionForNode(n, slab.Lastfall, AxisType.Z)).ToList();
             Assert.Equal(-TotalLoad, reaktionen.Sum(), 1);
             Assert.All(reaktionen, r => Assert.Equal(-TotalLoad / 4, r, 1));
+        }
+
+        [Fact]
+        public void SlabOnEdgeSprings_CornerNodesGetTheSharesOfBothEdges()
+        {
+            var slab = TestSlab.Build();
+            slab.Edges[1].CurrentLager.Dw = false;
+            slab.Edges[3].CurrentLager.Dw = false;
+            foreach (EdgeModel edge in slab.Edges)
+            {
+                edge.BeamOrSpring = new SpringModel { StiffnessFz = 1 };
+            }
+
+            Assert.True(TestSlab.Calculate());
+
+            // Springs this soft let the slab settle almost as a rigid body, so each node's reaction
+            // follows its spring: a corner has half a segment of each of its two edges, as much as
+            // the inner node beside it. The combination is calculated after the load case.
+            var knoten = Output.LFKErgebnisse[slab.Kombination].OOFEMResult.NodeResults;
+            var reaktionen = CDUtil.GetEdgePointIDs(slab.Edges[0]).Select(id => knoten[id].Dof3.Reaction).ToList();
+            Assert.InRange(reaktionen[0] / reaktionen[1], 0.9, 1.1);
+            Assert.InRange(reaktionen.Last() / reaktionen[reaktionen.Count - 2], 0.9, 1.1);
         }
 
         [Fact]

@@ -101,6 +101,12 @@ namespace FELibrary
                 Biegebemessung(mxx, myy, mxy, betondaten, id, BewehrungsLage.Unten, BewehrungsRichtung.Y, feresult);
                 Biegebemessung(mxx, myy, mxy, betondaten, id, BewehrungsLage.Oben, BewehrungsRichtung.X, feresult);
                 Biegebemessung(mxx, myy, mxy, betondaten, id, BewehrungsLage.Oben, BewehrungsRichtung.Y, feresult);
+                // Compression areas are added onto the tension areas of the same face and
+                // direction, once all four layer/direction pairs are designed.
+                feresult.As_o_x_zug += feresult.As_o_x_druck;
+                feresult.As_o_y_zug += feresult.As_o_y_druck;
+                feresult.As_u_x_zug += feresult.As_u_x_druck;
+                feresult.As_u_y_zug += feresult.As_u_y_druck;
                 bool verwendeMindestbewehrung = DataManager.Instance.Input.VerwendeMindestbewehrung;
                 // When mxx < myy, x and y areas are exchanged on both faces. This is skipped when
                 // minimum reinforcement is used.
@@ -168,7 +174,7 @@ namespace FELibrary
                         }
                         // Each beam element yields five design points: start end, three Gauss
                         // points, far end.
-                        double as_main = BiegebemessungBalken(feBeamResult, Math.Abs(my));
+                        double as_main = BiegebemessungBalken(feBeamResult, my);
                         // Shear design reuses the bending area of the same point for the
                         // reinforcement ratio.
                         double asw = QuerkraftbemessungBalken(feBeamResult, as_main, Math.Abs(v), my);
@@ -191,7 +197,7 @@ namespace FELibrary
                         {
                             gausspoint.Type = BeamValueType.Support;
                         }
-                        as_main = BiegebemessungBalken(feBeamResult, Math.Abs(my));
+                        as_main = BiegebemessungBalken(feBeamResult, my);
                         asw = QuerkraftbemessungBalken(feBeamResult, as_main, Math.Abs(v), my);
 
                         gausspoint.My = my;
@@ -212,7 +218,7 @@ namespace FELibrary
                         {
                             gausspoint.Type = BeamValueType.Support;
                         }
-                        as_main = BiegebemessungBalken(feBeamResult, Math.Abs(my));
+                        as_main = BiegebemessungBalken(feBeamResult, my);
                         asw = QuerkraftbemessungBalken(feBeamResult, as_main, Math.Abs(v), my);
 
                         gausspoint.My = my;
@@ -233,7 +239,7 @@ namespace FELibrary
                         {
                             gausspoint.Type = BeamValueType.Support;
                         }
-                        as_main = BiegebemessungBalken(feBeamResult, Math.Abs(my));
+                        as_main = BiegebemessungBalken(feBeamResult, my);
                         asw = QuerkraftbemessungBalken(feBeamResult, as_main, Math.Abs(v), my);
 
                         gausspoint.My = my;
@@ -254,7 +260,7 @@ namespace FELibrary
                         {
                             gausspoint.Type = BeamValueType.Support;
                         }
-                        as_main = BiegebemessungBalken(feBeamResult, Math.Abs(my));
+                        as_main = BiegebemessungBalken(feBeamResult, my);
                         asw = QuerkraftbemessungBalken(feBeamResult, as_main, Math.Abs(v), my);
 
                         gausspoint.My = my;
@@ -629,7 +635,7 @@ namespace FELibrary
             {
                 double adt1 = Math.Atan(-psi_hdw * (Math.Cos(alpha_p_hdw) / Math.Sin(alpha_p_hdw)));                
                 mxx_uint = m_1_hdw * ((Math.Cos(alpha_p_hdw) * Math.Sin(adt1) - psi_hdw * Math.Sin(alpha_p_hdw) * Math.Cos(adt1)) / (Math.Sin(adt1 - alpha_p_hdw)));
-                myy_uint = m_1_hdw * ((Math.Sin(alpha_p_hdw) * Math.Sin(adt1) - psi_hdw * Math.Cos(alpha_p_hdw) * Math.Cos(adt1)) / (Math.Cos(adt1 - alpha_p_hdw)));
+                myy_uint = m_1_hdw * ((Math.Sin(alpha_p_hdw) * Math.Sin(adt1) + psi_hdw * Math.Cos(alpha_p_hdw) * Math.Cos(adt1)) / (Math.Cos(adt1 - alpha_p_hdw)));
             }            
             // The direction flags decide which of mx and my is designed, and which result field
             // receives it.
@@ -648,11 +654,10 @@ namespace FELibrary
             // part of the moment above this value.
             double bg = 0.296 * Math.Pow(d,2) * (fck * norm.Alpha_cc / norm.Gamma_c);
 
-            double temp1 = mx - bg;
-
             // X reinforcement is designed for mx and Y reinforcement for my. Each call sizes one
             // direction only.
             double m = bewehrungsRichtung == BewehrungsRichtung.X ? mx : my;
+            double temp1 = m - bg;
             double lookupValueM = 0;
             // A non-positive moment leaves the lookup at 0. That results in zero reinforcement
             // rather than a negative area.
@@ -707,7 +712,7 @@ namespace FELibrary
                     if(lookupValueM >= 0.30 && lookupValueM < 0.38)
                     {
                         omega = 0.3643;
-                        as_sx = 10000 * omega * d * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + (temp1 / (d - d_2) / (f_yk / norm.Gamma_s));
+                        as_sx = 10000 * omega * d * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + (10000 * temp1 / (d - d_2) / (f_yk / norm.Gamma_s));
                         // The compression steel stress follows from a strain linear in (d - d_2)/d
                         // with modulus 200000. chi is area, scaled like as_sx.
                         chi = 10000 * temp1 / (d - d_2) / (200000 * ((((d - d_2) / d) * 0.00778000) + -0.00428));
@@ -798,12 +803,6 @@ namespace FELibrary
                     }
                 }
             }
-            // Compression areas are added onto the tension areas of the same face and direction.
-            // This runs once for each of the four calls per element.
-            feresult.As_o_x_zug += feresult.As_o_x_druck;
-            feresult.As_o_y_zug += feresult.As_o_y_druck;
-            feresult.As_u_x_zug += feresult.As_u_x_druck;
-            feresult.As_u_y_zug += feresult.As_u_y_druck;
         }
 
         private double BiegebemessungBalken(FEBeamResult beamResult, double my)
@@ -826,15 +825,15 @@ namespace FELibrary
             double chi = 0, lookupValueM = 0;
             FEBeamValue gausspoint = new FEBeamValue();
 
-            // Positive moments use d = h - d_r, and negative moments use h - d_l. A zero moment
-            // leaves as_main and as_min at 0.
+            // Positive moments use d = h - d_r, and negative moments use h - d_l and are designed
+            // for their magnitude. A zero moment leaves as_main and as_min at 0.
             if(my > 0){
                 d = h - d_r;
                 d_x = 0.9 * d;
 
                 as_min = Math.Pow(h, 2) * b * fctm / d_x / 6 / f_yk * 10000;
 
-                double temp1 = 0.296 * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);  
+                double temp1 = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);  
                 double temp2 = my - temp1;
                     
                 // Unlike the slab, the beam normalises by width b, so areas are absolute in cm²,
@@ -875,7 +874,7 @@ namespace FELibrary
                     double omega = 0.3643;
                     // The excess moment above the limit is carried at lever arm d - d_l by
                     // additional tension steel.
-                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + temp2 / (d - d_l)/ b / (f_yk / norm.Gamma_s);
+                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * temp2 / (d - d_l) / (f_yk / norm.Gamma_s);
                     chi = 10000 * temp2 / (d - d_l) / b / (200000 * (((d - d_l) / d) * 0.00778000 + -0.00428));
                 }
                 else
@@ -884,11 +883,12 @@ namespace FELibrary
                     as_main = Double.NaN;
                 }                            
             }else if(my < 0){
+                my = -my;
                 d = h - d_l;
                 d_x = 0.9 * d;                
                 as_min = Math.Pow(h, 2) * b * fctm / d_x / 6 / f_yk * 10000;
 
-                double temp1 = 0.296 * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);
+                double temp1 = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);
                 double temp2 = my - temp1;
                     
                 lookupValueM = Math.Round(my / (b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c)), 4);
@@ -925,7 +925,7 @@ namespace FELibrary
                 else if (lookupValueM >= 0.30 && lookupValueM < 0.38)
                 {
                     double omega = 0.3643;
-                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + temp2 / (d - d_r) / b / (f_yk / norm.Gamma_s);
+                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * temp2 / (d - d_r) / (f_yk / norm.Gamma_s);
                     chi = 10000 * temp2 / (d - d_r) / b / (200000 * (((d - d_r) / d) * 0.00778000 + -0.00428));
                 }
                 else
@@ -1069,7 +1069,7 @@ namespace FELibrary
             // The minimum shear area is a per-mille table value for the concrete class times the
             // width, converted to cm².
             double as_min = b * (norm.AswMinTable[beam.BeamConcreteClass] / 1000) * 10000;
-            if (a_sw != Double.NaN && DataManager.Instance.Input.VerwendeMindestbewehrungBalken && a_sw < as_min)
+            if (a_sw != Double.NaN && a_sw != -1.0 && DataManager.Instance.Input.VerwendeMindestbewehrungBalken && a_sw < as_min)
             {
                 a_sw = as_min;
             }

@@ -118,7 +118,7 @@ namespace FELibrary
             info.RedirectStandardError = true;
             info.RedirectStandardOutput = true;
 
-            Process oofemProcess = new Process();
+            using Process oofemProcess = new Process();
             oofemProcess.EnableRaisingEvents = true;
             oofemProcess.StartInfo = info;
             oofemProcess.OutputDataReceived += OofemProcess_OutputDataReceived;
@@ -127,10 +127,9 @@ namespace FELibrary
             oofemStandardOutput = "";
             oofemErrorOutput = "";
             oofemProcess.Start();
-            // Only standard output is read asynchronously; standard error is read synchronously
-            // after exit and only on a nonzero exit code, so the error handler is not fed from
-            // this stream.
+            // Both streams are read asynchronously, so a full pipe cannot block the solver.
             oofemProcess.BeginOutputReadLine();
+            oofemProcess.BeginErrorReadLine();
             try
             {
                 oofemProcess.WaitForExit();
@@ -161,8 +160,7 @@ namespace FELibrary
             }
             else
             {
-                string errorText = oofemProcess.StandardError.ReadToEnd();
-                logger.Error($"OOFEM finished with exit code {oofemProcess.ExitCode}.\nError message: {errorText}\nError output: {oofemErrorOutput}");
+                logger.Error($"OOFEM finished with exit code {oofemProcess.ExitCode}.\nError output: {oofemErrorOutput}");
                 MessageBox.Show("Leider ist bei der Berechnung ein Fehler aufgetreten", "Fehler");
             }
             return String.Empty;

@@ -124,10 +124,10 @@ namespace FELibrary
                     String loadFunction;
 
                     //Die Last-Einheit wird von KN in N umgerechnet
-                    if (v.HasBeam)
+                    if (v.HasBeam || v.HasSpring)
                     {
-                        // Nodes with beams have six DOFs, so the load vector is padded to 6
-                        // components with the plate values in positions 3 to 5.
+                        // Nodes with beams or springs have six DOFs, so the load vector is padded
+                        // to 6 components with the plate values in positions 3 to 5.
                         loadFunction = String.Format("Components 6 0 0 {0} {1} {2} 0", ConvertLoadUnit(v.LastDw), ConvertLoadUnit(v.LastRu), ConvertLoadUnit(v.LastRv));
                     }
                     else

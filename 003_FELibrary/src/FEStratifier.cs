@@ -58,6 +58,11 @@ namespace FELibrary
                         naturalVertex.StiffnessMx = userNode.Spring.StiffnessMx;
                         naturalVertex.StiffnessMy = userNode.Spring.StiffnessMy;
                     }
+                    else
+                    {
+                        // Cleared, so that the line spring shares added below start from zero.
+                        naturalVertex.StiffnessFz = naturalVertex.StiffnessMx = naturalVertex.StiffnessMy = 0;
+                    }
                 }
             }
 
@@ -79,21 +84,22 @@ namespace FELibrary
                         // segment.
                         double segmentLength = edge.Length / (edge.SegmentInnerVertices.Count + 1);
                         // A node spring set in the loop above takes precedence; the end share of
-                        // the line spring is then not added to it.
+                        // the line spring is then not added to it. Otherwise the shares of all
+                        // spring edges meeting at the node are added.
                         if (!edge.StartNode.HasSpring)
                         {
                             vertex0.HasSpring = true;
-                            vertex0.StiffnessFz = feder.StiffnessFz * segmentLength / 2;
-                            vertex0.StiffnessMx = feder.StiffnessMx * segmentLength / 2;
-                            vertex0.StiffnessMy = feder.StiffnessMy * segmentLength / 2;
+                            vertex0.StiffnessFz += feder.StiffnessFz * segmentLength / 2;
+                            vertex0.StiffnessMx += feder.StiffnessMx * segmentLength / 2;
+                            vertex0.StiffnessMy += feder.StiffnessMy * segmentLength / 2;
                         }
                         if(!edge.EndNode.HasSpring)
                         {   
                             TriangleNet.Geometry.Vertex vertex2 = edge.EndNode.TriVertex;
                             vertex2.HasSpring = true;
-                            vertex2.StiffnessFz = feder.StiffnessFz * segmentLength / 2;
-                            vertex2.StiffnessMx = feder.StiffnessMx * segmentLength / 2;
-                            vertex2.StiffnessMy = feder.StiffnessMy * segmentLength / 2;
+                            vertex2.StiffnessFz += feder.StiffnessFz * segmentLength / 2;
+                            vertex2.StiffnessMx += feder.StiffnessMx * segmentLength / 2;
+                            vertex2.StiffnessMy += feder.StiffnessMy * segmentLength / 2;
                         }
                         foreach(TriangleNet.Geometry.Vertex v in edge.SegmentInnerVertices)
                         {

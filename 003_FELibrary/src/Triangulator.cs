@@ -120,10 +120,9 @@ namespace FELibrary
 
             if(IsMeshsizeWithinLimits())
             {
-                // These are references, not copies; Refine and Update change the same objects, so
-                // the fallback restores the already changed mesh.
-                IMesh previousMesh = currentMesh;
-                Statistic previousStatistics = currentMeshStatistics;
+                // Refine and Update change the mesh and its statistics in place, so the fallback
+                // builds the previous mesh again from the geometry with the area limit it had.
+                double previousMaximumArea = polyOptions.MaximumArea;
 
                 while(currentMeshStatistics.LongestEdge > maxEdgeLength)
                 {
@@ -137,8 +136,11 @@ namespace FELibrary
                     //Brich ab, wenn es zu groß wird, und nimm das vorherige Netz
                     if (!IsMeshsizeWithinLimits())
                     {
-                        currentMesh = previousMesh;
-                        currentMeshStatistics = previousStatistics;
+                        polyOptions.MaximumArea = previousMaximumArea;
+                        currentMesh = new GenericMesher().Triangulate(currentGeo, new ConstraintOptions { ConformingDelaunay = true }, polyOptions);
+                        currentMesh.Refine(polyOptions, false);
+                        smoother.Smooth(currentMesh);
+                        currentMeshStatistics.Update((TriangleNet.Mesh)currentMesh, 5);
                         return;
                     }
                 }
