@@ -89,7 +89,7 @@ namespace Pollux
                 FileName = PolluxFileHelper.PolluxLogfilePath,
                 LineEnding = NLog.Targets.LineEndingMode.Default,
                 Encoding = Encoding.UTF8,
-                Layout = @"${longdate} ${message} ${exception:format=toString,Data:maxInnerExceptionLevel=5",
+                Layout = @"${longdate} ${message} ${exception:format=toString,Data:maxInnerExceptionLevel=5}",
                 AutoFlush = true,
                 DeleteOldFileOnStartup = false,
                 ArchiveAboveSize = 1000000,

@@ -890,7 +890,7 @@ namespace Pollux
 
         public void SerializeToXML(string filename)
         {
-            // TriangleMaxEdgeLength and Bettungsmodul are formatted with Globals.CurrentCulture.
+            // TriangleMaxEdgeLength, Bettungsmodul and Theta are formatted with Globals.CurrentCulture.
             // The loader parses them with the Locale attribute written below.
             XElement systemElement = new XElement("System",
                 new XElement("Projekt", DManager.Input.ProjectName),
@@ -902,7 +902,7 @@ namespace Pollux
                 new XElement("VerwendeMindestbewehrung", DManager.Input.VerwendeMindestbewehrung.ToString()),
                 new XElement("VerwendeMindestbewehrungBalken", DManager.Input.VerwendeMindestbewehrungBalken.ToString()),
                 new XElement("BerechneThetaAutomatisch", DManager.Input.CalculateThetaAutomatically.ToString()),
-                new XElement("Theta", DManager.Input.Theta.ToString()),
+                new XElement("Theta", DManager.Input.Theta.ToString(Globals.CurrentCulture)),
                 new XElement("Norm", DManager.Input.CurrentNorm.Type.ToString()),
                 new XElement("AussergewoehnlicheBemessungAktiviert", DManager.Input.IsAussergewoehnlicheBelastung.ToString()));
 
@@ -1013,7 +1013,7 @@ namespace Pollux
                 if (systemElement.Element("BerechneThetaAutomatisch") != null)
                     DManager.Input.CalculateThetaAutomatically = bool.Parse(systemElement.Element("BerechneThetaAutomatisch").Value);
                 if (systemElement.Element("Theta") != null)
-                    DManager.Input.Theta = double.Parse(systemElement.Element("Theta").Value);
+                    DManager.Input.Theta = double.Parse(systemElement.Element("Theta").Value, Globals.CurrentCulture);
             }
 
             if (root.Element("PrintDocument") != null)

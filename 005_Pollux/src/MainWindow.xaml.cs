@@ -1175,7 +1175,7 @@ namespace Pollux
 
                 var cellInfo = NodeGrid.CurrentCell;
 
-                var content = cellInfo.Column.GetCellContent(cellInfo.Item);
+                var content = cellInfo.Column?.GetCellContent(cellInfo.Item);
                 if (content != null)
                 {
                     var cell = (content.Parent as DataGridCell);
@@ -1524,8 +1524,8 @@ namespace Pollux
         /// <summary>
         /// In line mode, Escape ends the line drawing. Otherwise, on the geometry tab, it clears
         /// the selection. Holding Shift shows the drag-selection overlay until the key is released.
-        /// Delete on the geometry tab deletes the selection but leaves the key unhandled, so it
-        /// still reaches the focused control.
+        /// Delete on the geometry tab deletes the selection, unless a text field has the focus,
+        /// but leaves the key unhandled, so it still reaches the focused control.
         /// </summary>
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -1541,7 +1541,7 @@ namespace Pollux
                 DragCanvas.Visibility = Visibility.Visible;
                 e.Handled = true;
             }
-            else if (e.Key == Key.Delete && DrawingTab.SelectedIndex == 0)
+            else if (e.Key == Key.Delete && DrawingTab.SelectedIndex == 0 && !(Keyboard.FocusedElement is System.Windows.Controls.Primitives.TextBoxBase))
             {
                 mMainVM.DeleteSelection();
             } 
@@ -1650,6 +1650,12 @@ namespace Pollux
                     MessageBox.Show("Leider konnten die eingegebenen Koordinaten für den Bildausschnitt nicht erkannt werden. Bitte stellen Sie sicher, dass in den Eingabefeldern nur Zahlen eingegeben werden.", "Fehler bei Bildkoordinaten", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return; //cancel
                 }
+            }
+            else if (DataManager.Instance.Input.UserNodes.Count == 0)
+            {
+                // The whole drawing of a system without nodes has no extent to draw.
+                MessageBox.Show("Das System enthält keine Knoten, daher kann keine Grafik erstellt werden.", "Fehler bei Bildkoordinaten", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return; //cancel
             }
 
             // image type

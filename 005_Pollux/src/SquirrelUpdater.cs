@@ -53,10 +53,17 @@ namespace Pollux
         {
             logger.Info("Checking for updates1");
             // The manager is disposed once UpdateApp completes, since the using block encloses the
-            // awaited call.
-            using (var mgr = new UpdateManager(NetHelper.PolluxUpdateUrl))
+            // awaited call. A failed check or download is logged; the program runs on.
+            try
             {
-                await mgr.UpdateApp();
+                using (var mgr = new UpdateManager(NetHelper.PolluxUpdateUrl))
+                {
+                    await mgr.UpdateApp();
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Update failed");
             }
             GC.WaitForFullGCComplete();
         }

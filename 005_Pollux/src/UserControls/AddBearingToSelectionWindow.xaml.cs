@@ -199,6 +199,9 @@ namespace Pollux.UserControls
 
         private void UpdateView()
         {
+            // The checkboxes show the new element kind before a shared spring is chosen for it.
+            this.UpdateBearingCheckboxes();
+
             if(this.radioNodes.IsChecked == true)
             {
                 this.chkDw.Content = "Lager in z";
@@ -223,8 +226,6 @@ namespace Pollux.UserControls
 
                 this.VerifyEdgeBearings();
             }
-
-            this.UpdateBearingCheckboxes();
         }
 
         private void VerifyEdgeBearings()
@@ -296,13 +297,12 @@ namespace Pollux.UserControls
             //Bei Auflagerknoten, Lagertyp zuweisen
             if(this.radioNodes.IsChecked == true)
             {
-                // Mixed (null) checkbox states are written as false, so a mixed selection is
-                // overwritten with "no bearing".
+                // A mixed (null) checkbox state leaves each element's own value as it is.
                 foreach (NodeModel em in SelectionHandler.SelectionHandler.SelectedObjects.Where(n => n is NodeModel))
                 {
-                    em.CurrentLager.Dw = this.chkDw.IsChecked == true;
-                    em.CurrentLager.Ru = this.chkRu.IsChecked == true;
-                    em.CurrentLager.Rv = this.chkRv.IsChecked == true;
+                    em.CurrentLager.Dw = this.chkDw.IsChecked ?? em.CurrentLager.Dw;
+                    em.CurrentLager.Ru = this.chkRu.IsChecked ?? em.CurrentLager.Ru;
+                    em.CurrentLager.Rv = this.chkRv.IsChecked ?? em.CurrentLager.Rv;
 
                     // Every selected element gets the chosen spring, including the empty one,
                     // which removes any existing spring.
@@ -313,9 +313,9 @@ namespace Pollux.UserControls
             {
                 foreach (EdgeModel em in SelectionHandler.SelectionHandler.SelectedObjects.Where(ed => ed is EdgeModel))
                 {
-                    em.CurrentLager.Dw = this.chkDw.IsChecked == true;
-                    em.CurrentLager.Ru = this.chkRu.IsChecked == true;
-                    em.CurrentLager.Rv = this.chkRv.IsChecked == true;
+                    em.CurrentLager.Dw = this.chkDw.IsChecked ?? em.CurrentLager.Dw;
+                    em.CurrentLager.Ru = this.chkRu.IsChecked ?? em.CurrentLager.Ru;
+                    em.CurrentLager.Rv = this.chkRv.IsChecked ?? em.CurrentLager.Rv;
 
                     em.BeamOrSpring = (BeamOrSpring)this.comboEdgeSpring.SelectedItem;
                 }
@@ -335,8 +335,8 @@ namespace Pollux.UserControls
         /// </summary>
         private void comboEdgeSpring_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            // Also runs while the window loads and Verify*Bearings sets a spring, which can clear
-            // ticks before UpdateBearingCheckboxes reloads them.
+            // Also runs while the window loads and Verify*Bearings sets a spring; the checkboxes
+            // then already show the elements whose spring it is.
             if((sender as System.Windows.Controls.ComboBox).SelectedIndex != 0)
             {
                 if(this.chkDw.IsChecked == true || this.chkRu.IsChecked ==true || this.chkRv.IsChecked == true)

@@ -165,7 +165,8 @@ namespace Pollux.UserControls
 
         /// <summary>
         /// The coordinate is read from the text boxes rather than from the bound properties.
-        /// double.Parse uses the current culture and throws on empty or badly formatted text.
+        /// double.Parse uses the current culture; empty or badly formatted text is reported and
+        /// nothing is copied.
         /// </summary>
         private void btnDialogCopyNode_Click(object sender, RoutedEventArgs e)
         {
@@ -176,17 +177,25 @@ namespace Pollux.UserControls
 
             Point newCoordinate = new Point();
 
-            if (radioCopyTypeAbsolute.IsChecked == true)
+            try
             {
-                newCoordinate.X = double.Parse(txtXPos.Text);
-                newCoordinate.Y = double.Parse(txtYPos.Text);
+                if (radioCopyTypeAbsolute.IsChecked == true)
+                {
+                    newCoordinate.X = double.Parse(txtXPos.Text);
+                    newCoordinate.Y = double.Parse(txtYPos.Text);
+                }
+                else
+                {
+                    // Relative mode reads the visible result fields, which hold OriginalNode plus the
+                    // delta.
+                    newCoordinate.X = double.Parse(txtResultingXPos.Text);
+                    newCoordinate.Y = double.Parse(txtResultingYPos.Text);
+                }
             }
-            else
+            catch (System.FormatException)
             {
-                // Relative mode reads the visible result fields, which hold OriginalNode plus the
-                // delta.
-                newCoordinate.X = double.Parse(txtResultingXPos.Text);
-                newCoordinate.Y = double.Parse(txtResultingYPos.Text);
+                MessageBox.Show("Bitte geben Sie gültige Koordinaten an.", "Ungültige Werte", MessageBoxButton.OK);
+                return;
             }
 
             // The checkbox values are passed through to CloneNode, which decides whether supports

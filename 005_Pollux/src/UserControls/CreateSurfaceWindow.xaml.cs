@@ -106,11 +106,13 @@ namespace Pollux.UserControls
 
         /// <summary>
         /// Every way of closing the window, including the title bar button, passes through here, so
-        /// the view mode is always reset to View.
+        /// the view mode is always reset to View and the model no longer updates this window.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             ViewManager.Instance.Mode = PBMode.View;
+            if (mBaseModel != null)
+                mBaseModel.PropertyChanged -= mBaseModel_PropertyChanged;
         }
     }
 }

@@ -53,6 +53,8 @@ namespace Pollux.UserControls
             mouseDragStart = e.GetPosition(this);
 
             isMousePressed = true;
+            // The release is received even outside the canvas.
+            CaptureMouse();
 
             // set the selection rectangle's position at the mouse position
             SetLeft(SelectionRect, mouseDragStart.X);
@@ -97,6 +99,7 @@ namespace Pollux.UserControls
         {
             // set to false (so moving mouse over canvas after selection has finished will not drag points)
             isMousePressed = false;
+            ReleaseMouseCapture();
 
             // hide rect
             SelectionRect.Visibility = Visibility.Hidden;

@@ -12,9 +12,8 @@ namespace Pollux.UserControls
             InitializeComponent();
 
             UpdateScaleTransform();
-            // Subscribing to the singleton keeps this control referenced for the lifetime of the
-            // ViewManager.
-            ViewManager.Instance.PropertyChanged += ViewManager_PropertyChanged;
+            // A weak handler, so the singleton does not keep a removed symbol alive.
+            PropertyChangedEventManager.AddHandler(ViewManager.Instance, ViewManager_PropertyChanged, string.Empty);
         }
 
         private void ViewManager_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -17,14 +17,15 @@ namespace Pollux.UserControls
             set
             {
                 // The old model's handler is detached first, so a replaced Lager no longer drives
-                // this symbol.
+                // this symbol. The handler is weak, so the Lager does not keep a removed symbol
+                // alive.
                 if (mActiveLager != value)
                 {
                     if (mActiveLager != null)
-                        mActiveLager.PropertyChanged -= mActiveLager_PropertyChanged;
+                        PropertyChangedEventManager.RemoveHandler(mActiveLager, mActiveLager_PropertyChanged, string.Empty);
                     mActiveLager = value;
                     // Assigning null here throws, because value is dereferenced without a check.
-                    mActiveLager.PropertyChanged += mActiveLager_PropertyChanged;
+                    PropertyChangedEventManager.AddHandler(mActiveLager, mActiveLager_PropertyChanged, string.Empty);
                     UpdateLayout();
                 }
             }
@@ -40,7 +41,8 @@ namespace Pollux.UserControls
             InitializeComponent();
 
             UpdateScaleTransform();
-            ViewManager.Instance.PropertyChanged += ViewManager_PropertyChanged;
+            // A weak handler, so the singleton does not keep a removed symbol alive.
+            PropertyChangedEventManager.AddHandler(ViewManager.Instance, ViewManager_PropertyChanged, string.Empty);
         }
 
         private void ViewManager_PropertyChanged(object sender, PropertyChangedEventArgs e)

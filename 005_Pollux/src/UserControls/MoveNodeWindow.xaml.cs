@@ -172,23 +172,31 @@ namespace Pollux.UserControls
         /// <summary>
         /// Reads the target position from the visible text boxes: the input boxes in absolute mode,
         /// or the computed result boxes in relative mode. It then writes that position to
-        /// OriginalNode.
+        /// OriginalNode; text that is not a number is reported and the node stays.
         /// </summary>
         private void btnDialogCopyNode_Click(object sender, RoutedEventArgs e)
         {
             var newPosition = new System.Windows.Point();
 
-            if (radioCopyTypeAbsolute.IsChecked == true)
+            try
             {
-                // double.Parse uses the current culture, so the decimal separator has to match the
-                // user's regional settings.
-                newPosition.X = double.Parse(txtXPos.Text);
-                newPosition.Y = double.Parse(txtYPos.Text);
+                if (radioCopyTypeAbsolute.IsChecked == true)
+                {
+                    // double.Parse uses the current culture, so the decimal separator has to match the
+                    // user's regional settings.
+                    newPosition.X = double.Parse(txtXPos.Text);
+                    newPosition.Y = double.Parse(txtYPos.Text);
+                }
+                else
+                {
+                    newPosition.X = double.Parse(txtResultingXPos.Text);
+                    newPosition.Y = double.Parse(txtResultingYPos.Text);
+                }
             }
-            else
+            catch (FormatException)
             {
-                newPosition.X = double.Parse(txtResultingXPos.Text);
-                newPosition.Y = double.Parse(txtResultingYPos.Text);
+                MessageBox.Show("Bitte geben Sie gültige Koordinaten an.", "Ungültige Werte", MessageBoxButton.OK);
+                return;
             }
 
 

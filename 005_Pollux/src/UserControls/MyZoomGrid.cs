@@ -54,9 +54,9 @@ namespace Pollux.UserControls
             ColumnDefinitions.Add(colDef);
             RowDefinitions.Add(rowDefinition);
             SetupBackground();
-            // Rebuilds the grid background whenever the grid size or visibility setting changes.
-            GlobalSettings.Instance.PropertyChanged +=
-                        new PropertyChangedEventHandler(GlobalSettings_PropertyChanged);
+            // Rebuilds the grid background whenever the grid size or visibility setting changes;
+            // weakly, so the settings do not keep a grid alive after its view is gone.
+            PropertyChangedEventManager.AddHandler(GlobalSettings.Instance, GlobalSettings_PropertyChanged, string.Empty);
         }
 
         private void GlobalSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)

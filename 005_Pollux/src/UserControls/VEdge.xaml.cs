@@ -30,8 +30,9 @@ namespace Pollux.UserControls
             lastSymbol.LinienlastSymbol.Visibility = Visibility.Visible;
 
             // The selection collection is static, so this handler runs on every selection change
-            // anywhere, not only on clicks on this edge.
-            SelectionHandler.SelectionHandler.SelectedObjects.CollectionChanged += SelectedObjects_CollectionChanged;
+            // anywhere, not only on clicks on this edge. It is weak, so the collection does not
+            // keep a removed edge control alive.
+            System.Collections.Specialized.CollectionChangedEventManager.AddHandler(SelectionHandler.SelectionHandler.SelectedObjects, SelectedObjects_CollectionChanged);
             this.ContextMenuOpening+= VEdge_ContextMenuOpening;
         }
 

@@ -28,8 +28,9 @@ namespace Pollux.UserControls
             lastSymbol.PunktlastSymbol.Visibility = Visibility.Visible;
 
             // This subscribes to the static selection collection, so it fires for every selection
-            // change in the model.
-            SelectionHandler.SelectionHandler.SelectedObjects.CollectionChanged += SelectedObjects_CollectionChanged;
+            // change in the model. It is weak, so the collection does not keep a removed node
+            // control alive.
+            System.Collections.Specialized.CollectionChangedEventManager.AddHandler(SelectionHandler.SelectionHandler.SelectedObjects, SelectedObjects_CollectionChanged);
             this.ContextMenuOpening += VNode_ContextMenuOpening;
         }
 

@@ -128,14 +128,14 @@ namespace Pollux.UserControls.Auflager
 
             double averagePoints = Math.Round(Verformungen.Values.Sum() / (Verformungen.Count - 1), 2);
 
-            // durchschnitt mit wichtung (2* Randwert, 1* Wert Mittelwert)
+            // durchschnitt mit wichtung (0,5* Randwert, 1* Wert Mittelwert)
             double averageWithWeight = 0;
             int cnt = 0;
             foreach (double xp in Verformungen.Values)
             {
                 if (cnt == 0 || cnt == Verformungen.Count - 1)
                 {
-                    averageWithWeight += xp * 2;
+                    averageWithWeight += xp / 2;
                 }
                 else
                 {
@@ -143,8 +143,8 @@ namespace Pollux.UserControls.Auflager
                 }
                 cnt++;
             }
-            // End values count twice and the sum is divided by Count - 1; for values 1, 2, 3 this
-            // gives (2 + 2 + 6) / 2 = 5.00.
+            // End values count half and the sum is divided by Count - 1, the mean over the edge;
+            // for values 1, 2, 3 this gives (0.5 + 2 + 1.5) / 2 = 2.00.
             averagePoints = Math.Round((averageWithWeight / (Verformungen.Count - 1)), 2);
 
             //Punkte auslesen

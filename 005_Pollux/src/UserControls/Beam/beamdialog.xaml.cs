@@ -266,6 +266,14 @@ namespace Pollux.UserControls.Beam
             // give 0 or NaN and are refused here.
             if (!double.IsNaN(Iy) && !double.IsNaN(A) && Iy > 0 && A > 0)
             {
+                // Free input is checked before the beam is changed, so a refused edit leaves it as
+                // it was.
+                if (btnInputModeGraphics.IsChecked != true && !IsFreeInputValid())
+                {
+                    MessageBox.Show("Bitte geben Sie gültige Werte für Iy und A an, um den Balken zu Erstellen.",
+                                    "Ungültige Werte", MessageBoxButton.OK);
+                    return;
+                }
                 Beam.A = A;
                 Beam.Iy = Iy;
                 // The name is resolved when the dialog is submitted, so a key bound from the
@@ -307,12 +315,6 @@ namespace Pollux.UserControls.Beam
                     // In free mode only A and Iy describe the section, so the stored dimensions
                     // are reset to 0.
                     Beam.BeamWidth = Beam.BeamHeight = Beam.PlateWidth = Beam.PlateHeight = 0;
-                    if(!IsFreeInputValid())
-                    {
-                        MessageBox.Show("Bitte geben Sie gültige Werte für Iy und A an, um den Balken zu Erstellen.",
-                                        "Ungültige Werte", MessageBoxButton.OK);
-                        return;
-                    }
                 }
                 #endregion
                 this.Close();

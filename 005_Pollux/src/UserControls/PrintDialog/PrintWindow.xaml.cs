@@ -35,13 +35,15 @@ namespace Pollux.UserControls.PrintDialog
 
         /// <summary>
         /// Subscribes to the shared PolluxDocument.Current before InitializeComponent, so the
-        /// TwoWay checkbox bindings see the coupling rules as soon as they push values.
+        /// TwoWay checkbox bindings see the coupling rules as soon as they push values. The
+        /// handler is removed when the window closes.
         /// </summary>
         public PrintWindow()
         {
             this.CurrentDocument = PolluxDocument.Current;
             this.DataContext = CurrentDocument;
             CurrentDocument.PropertyChanged += CurrentDocument_PropertyChanged;
+            Closed += (s, e) => CurrentDocument.PropertyChanged -= CurrentDocument_PropertyChanged;
             InitializeComponent();
         }
         

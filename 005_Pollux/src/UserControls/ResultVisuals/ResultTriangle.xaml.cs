@@ -83,8 +83,8 @@ namespace Pollux.UserControls.ResultVisuals
             this.DataContext = this;
             UpdateGeometry(p0, p1, p2);
             // Subscribes to the shared ViewManager so mode, unit, filter and font changes reach
-            // every triangle.
-            ViewManager.Instance.PropertyChanged += ViewManager_PropertyChanged;
+            // every triangle; weakly, so the singleton does not keep a removed triangle alive.
+            PropertyChangedEventManager.AddHandler(ViewManager.Instance, ViewManager_PropertyChanged, string.Empty);
         }
 
         public void SetTooltipText(string text)

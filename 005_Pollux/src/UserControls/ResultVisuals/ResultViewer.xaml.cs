@@ -153,12 +153,15 @@ namespace Pollux.UserControls.ResultVisuals
                 UpdateLegend();
             }
 
+            // The filter steps below read the extremes of the shown result.
+            if (this.CurrentFEResult == null)
+                return;
+
             // wenn IsFilterEnabled aktualisiert wurde wird min/max auf die min/max wert der aktuellen Lastfallkombination gesetzt 
             if (e.PropertyName == "IsFilterEnabled")
             {
                 // Turning the filter on or off resets the bounds to the rounded extremes of the
-                // current result. This needs CurrentFEResult to be set; the early return above
-                // checks only that some results exist.
+                // current result.
                 FEElementResult maxElementResult = this.CurrentFEResult.MaxFEElementResult;
                 FEElementResult minElementResult = this.CurrentFEResult.MinFEElementResult;
 
