@@ -125,7 +125,7 @@ namespace ImageLibrary
                                 // The outline is drawn in the fill colour so that neighbouring
                                 // triangles do not leave hairline gaps after anti-aliasing.
                                 gfx.FillPolygon(brush, pt.ToArray());
-                                Pen p = new Pen(brush);
+                                using Pen p = new Pen(brush);
                                 gfx.DrawPolygon(p, pt.ToArray());
                             }
                         }
@@ -135,14 +135,12 @@ namespace ImageLibrary
                         // create vectorgrid
                         if (visualizationType == ResultVisualizationType.Vectors || visualizationType == ResultVisualizationType.Both)
                         {
-                            // Only the first grid point found inside a triangle counts. A triangle
-                            // that holds several grid points supplies a value to just one of them,
-                            // so fine grids leave unlabelled points.
-                            Point? point = getVectorGridPointForTriangle(t.P0, t.P1, t.P2, userDefinedImageRegion);
-                            // Each grid point is labelled once, with the value of the first
-                            // triangle in list order that contains it. This also keeps shared
-                            // triangle edges from drawing the same point twice.
-                            if (point != null && !usedVectorGridPointWithValue.ContainsKey(point.Value))
+                            // Every grid point inside the triangle gets its value. Each grid point
+                            // is labelled once, with the value of the first triangle in list order
+                            // that contains it. This also keeps shared triangle edges from drawing
+                            // the same point twice.
+                            Point? point;
+                            while ((point = getVectorGridPointForTriangle(t.P0, t.P1, t.P2, userDefinedImageRegion, usedVectorGridPointWithValue)) != null)
                                 usedVectorGridPointWithValue.Add(point.Value, t.ActualValue);
                         }
                     }
@@ -255,7 +253,7 @@ namespace ImageLibrary
 
                 // positionierung 
                 string textStr = value + "";
-                Font textFont = new Font(FontFamily.GenericSansSerif, 30);
+                using Font textFont = new Font(FontFamily.GenericSansSerif, 30);
 
                 SizeF textSize = g.MeasureString(textStr, textFont);
 
@@ -423,9 +421,10 @@ namespace ImageLibrary
                 g.DrawLine(p, n1x, n1y, n1v1x, n1v1y);
                 g.DrawLine(p, n2x, n2y, n2v2x, n2v2y);
                 g.DrawLine(p, n1v1x, n1v1y, n2v2x, n2v2y);
+                p.Dispose();
 
                 // draw Value
-                Font textFont = new Font(FontFamily.GenericSansSerif, 30);
+                using Font textFont = new Font(FontFamily.GenericSansSerif, 30);
                 if (averageValue < 0)
                     g.DrawString(Math.Round(averageValue, 2) + "", textFont, Brushes.Red, (n1v1x + n2v2x) / 2, (n1v1y + n2v2y) / 2);
                 else
@@ -470,9 +469,9 @@ namespace ImageLibrary
 
         private void AddVectorgraphicForPoint(Graphics g, Point gridPointOrigin, double value, double xOffset, double yOffset, double scaleFactor)
         {
-            Font textFont = new Font(FontFamily.GenericSansSerif, 30);
+            using Font textFont = new Font(FontFamily.GenericSansSerif, 30);
             g.DrawString(Math.Round(value, 2) + "", textFont, Brushes.Black, (float)(gridPointOrigin.X * scaleFactor - xOffset), (float)(gridPointOrigin.Y * scaleFactor - yOffset));
-            Pen p = new Pen(Brushes.Black);
+            using Pen p = new Pen(Brushes.Black);
             p.Width = 2;
             // draw
             System.Drawing.Point[] vectorPoints = new System.Drawing.Point[] { new System.Drawing.Point((int)(gridPointOrigin.X * scaleFactor - xOffset), (int)(gridPointOrigin.Y * scaleFactor - yOffset + 40)), new System.Drawing.Point((int)(gridPointOrigin.X * scaleFactor - xOffset), (int)(gridPointOrigin.Y * scaleFactor - yOffset)), new System.Drawing.Point((int)(gridPointOrigin.X * scaleFactor - xOffset + 40), (int)(gridPointOrigin.Y * scaleFactor - yOffset)) };
@@ -605,7 +604,7 @@ namespace ImageLibrary
 
         private void addBearingSymbolAtPosition(Graphics g, double x, double y, bool dw, bool ru, bool rv, ImageSize imageSize)
         {
-            Pen p = new Pen(Brushes.Black);
+            using Pen p = new Pen(Brushes.Black);
             float lagerSize = ImageGeometryHelper.NodeEllipseSizeInPixels;
             p.Width = 5;
 
@@ -661,17 +660,17 @@ namespace ImageLibrary
         /// <param name="p2"></param>
         /// <param name="userDefinedImageRegion"></param>
         /// <returns></returns>
-        private Point? getVectorGridPointForTriangle(Point p0, Point p1, Point p2, Rect userDefinedImageRegion)
+        private Point? getVectorGridPointForTriangle(Point p0, Point p1, Point p2, Rect userDefinedImageRegion, Dictionary<Point, double> usedVectorGridPointWithValue)
         {
-            // Neither local value is used. The search only tests the prebuilt vectorGridPoints, in
-            // row order.
+            // Neither local value is used. The search only tests the prebuilt vectorGridPoints that
+            // are not labelled yet, in row order.
             double scaleFactor = userDefinedImageRegion.Width / ImageGeometryHelper.maxImageWidthCm;
             double vectorGridDistanceInPixels = vectorGridDistance;
 
 
             foreach (Point gridPoint in vectorGridPoints)
             {
-                if (HelperMethods.IsPointInTriangle(gridPoint, p0, p1, p2))
+                if (HelperMethods.IsPointInTriangle(gridPoint, p0, p1, p2) && !usedVectorGridPointWithValue.ContainsKey(gridPoint))
                     return gridPoint;
             }
 

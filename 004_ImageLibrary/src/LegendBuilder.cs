@@ -96,8 +96,8 @@ namespace ImageLibrary
                         var labelText = minValue + (i * actualValueIncrement);
 
                         //Create Labels
-                        var labelFont = new Font(FontFamily.GenericSansSerif, 22);
-                        var stringFormat = new StringFormat();
+                        using var labelFont = new Font(FontFamily.GenericSansSerif, 22);
+                        using var stringFormat = new StringFormat();
                         stringFormat.Alignment = StringAlignment.Center;
                         stringFormat.LineAlignment = StringAlignment.Center;
 
