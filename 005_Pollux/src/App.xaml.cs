@@ -155,7 +155,8 @@ namespace Pollux
             }
             finally
             {
-                Application.Current.Shutdown();
+                // The exception may come from another thread; Shutdown runs on the dispatcher's.
+                Current?.Dispatcher.BeginInvoke(new Action(() => Current.Shutdown()));
             }
         }
 

@@ -97,6 +97,10 @@ namespace Pollux.UserControls
         /// </summary>
         private void DragSelectionCanvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            // A release without a press on this canvas is no drag.
+            if (!isMousePressed)
+                return;
+
             // set to false (so moving mouse over canvas after selection has finished will not drag points)
             isMousePressed = false;
             ReleaseMouseCapture();

@@ -11,7 +11,8 @@ namespace Pollux.UserControls
             InitializeComponent();
 
             UpdateScaleTransform();
-            ViewManager.Instance.PropertyChanged += ViewManager_PropertyChanged;
+            // A weak handler, so the singleton does not keep a removed symbol alive.
+            PropertyChangedEventManager.AddHandler(ViewManager.Instance, ViewManager_PropertyChanged, string.Empty);
         }
 
         private void ViewManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
