@@ -59,7 +59,7 @@ namespace FELibrary
         public void Analyze(LastfallKombination lfk)
         {
             LFKResult lfkResult = DataManager.Instance.Output.LFKErgebnisse[lfk];
-            OOFEMResultNew oofemResults = lfkResult.OOFEMResult;
+            OOFEMResult oofemResults = lfkResult.OOFEMResult;
             
             foreach (OOFEMNodeResult n in oofemResults.NodeResults.Values)
             {

@@ -14,12 +14,12 @@ namespace FELibrary
         /// and returns the parsed result with deflections computed. An empty result comes back when
         /// the argument has another type or the input file is not present after writing.
         /// </summary>
-        public static OOFEMResultNew LaunchFEProgram(String inputText, object lastfallOrLfk)
+        public static OOFEMResult LaunchFEProgram(String inputText, object lastfallOrLfk)
         {
             if (!(lastfallOrLfk is DataModel.Lastfall) && !(lastfallOrLfk is DataModel.LastfallKombination))
             {
                 logger.Error("Wrong parmeter type in method LaunchFEProgram. lastfallOrLfk is of type " + lastfallOrLfk.GetType().Name);
-                return new OOFEMResultNew();
+                return new OOFEMResult();
             }
 
             string name;
@@ -82,7 +82,7 @@ namespace FELibrary
 
                 FEParser io = new FEParser();
                 logger.Info("Parsing OOFEM result");
-                OOFEMResultNew ooResult = io.Parse(fileContent);
+                OOFEMResult ooResult = io.Parse(fileContent);
                 logger.Info("Calculating Verformung");
                 ooResult.CalculateVerformung();
                 logger.Info("OOFEM finished, returning result");
@@ -91,7 +91,7 @@ namespace FELibrary
             else
             {
                 logger.Error("Input file does not exist. Returning empty result");
-                return new OOFEMResultNew();
+                return new OOFEMResult();
             }
         }
 

@@ -29,9 +29,9 @@ namespace FELibrary
         /// Parst den Code und gibt die Ergebnisse im OOFEMResult-Objekt wieder, das die Ergebnisse pro Knoten/Element beinhaltet.
         /// </summary>
         /// <param name="oofemCode">OOFEM-Berechnungsausgabe</param>
-        public OOFEMResultNew Parse(string oofemCode)
+        public OOFEMResult Parse(string oofemCode)
         {
-            OOFEMResultNew result = new OOFEMResultNew();
+            OOFEMResult result = new OOFEMResult();
 
             // Splits on Environment.NewLine, so output written with other line endings stays as
             // one line and the loop starts past its end.

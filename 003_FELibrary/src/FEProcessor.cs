@@ -90,7 +90,7 @@ namespace FELibrary
         private void RunOofem(DataModel.Lastfall lastfall, string input) 
         {
             //call OOFEM
-            OOFEMResultNew oofemResult = FEConnector.LaunchFEProgram(input, lastfall);
+            OOFEMResult oofemResult = FEConnector.LaunchFEProgram(input, lastfall);
 
             //create specialized result from common oofemresult
             LastfallResult lastfallResult = new LastfallResult(lastfall);
@@ -119,7 +119,7 @@ namespace FELibrary
 
             string input = FEInputCreator.CreateInput();
 
-            OOFEMResultNew oofemResult = FEConnector.LaunchFEProgram(input, lfk);
+            OOFEMResult oofemResult = FEConnector.LaunchFEProgram(input, lfk);
 
             LFKResult lfkResult = new LFKResult(lfk);
             // Add throws if the same combination is calculated twice in one run, since the output

@@ -192,7 +192,7 @@ namespace ImageLibrary
                     return new byte[1];
             }
 
-            Dictionary<EdgeModel, List<double>> verformungenPerEdge = CDUtil.GetVerformungenperEdge(mSelectedLastfallLFK, axis);
+            Dictionary<EdgeModel, List<double>> verformungenPerEdge = CDUtil.GetAllEdgeReactions(mSelectedLastfallLFK, axis);
             Dictionary<NodeModel, double> verformungenPerNode = CDUtil.GetAllNodeReactions(mSelectedLastfallLFK, axis);
 
             ImageSize imageSize = new ImageSize();

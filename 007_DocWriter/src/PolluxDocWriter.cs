@@ -202,7 +202,7 @@ namespace DocWriter
                 AddTable(new[] { "Größe", "Minimum", "Maximum" },
                     elementValues.Select(v => Row(v.Item1, v.Item2(result.MinFEElementResult), v.Item2(result.MaxFEElementResult))));
 
-                List<EdgeModel> supportedEdges = CDUtil.GetVerformungenperEdge(lfk, AxisType.Z).Keys.ToList();
+                List<EdgeModel> supportedEdges = CDUtil.GetAllEdgeReactions(lfk, AxisType.Z).Keys.ToList();
                 if (settings.PrintReactions)
                 {
                     AddHeading("Auflagerreaktionen " + lfk.Name, 2);

@@ -145,7 +145,7 @@ namespace Pollux.UserControls.Auflager
             {
                 DisplayUnit.Content = "[kNm/m]";
             }
-            var VerformungenPerEdge = CDUtil.GetVerformungenperEdge(LF, axis);
+            var VerformungenPerEdge = CDUtil.GetAllEdgeReactions(LF, axis);
 
             // Display index 0 shows all values, 1 shows min/max labels only, and anything else,
             // including no selection, shows averages.

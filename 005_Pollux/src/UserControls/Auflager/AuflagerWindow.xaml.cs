@@ -183,7 +183,7 @@ namespace Pollux.UserControls.Auflager
         private void UpdateNodeGrid()
         {
             NodesWithReactions.Clear();
-            OOFEMResultNew oofemErgebnis = null;
+            OOFEMResult oofemErgebnis = null;
 
             if (LFKRadio.IsChecked.Value)
             {

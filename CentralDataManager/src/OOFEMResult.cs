@@ -7,7 +7,7 @@ namespace CentralDataManager
     /// Parsed solver output of one run (units MN, m), filled by FEParser. Nodes are keyed by node
     /// number, plate elements by element number (triangle ID + 1), beams by element number.
     /// </summary>
-    public class OOFEMResultNew
+    public class OOFEMResult
     {
         public Dictionary<int, OOFEMNodeResult> NodeResults { get; } = new Dictionary<int, OOFEMNodeResult>();
         public Dictionary<int, OOFEMElementResult> ElementResults { get; } = new Dictionary<int, OOFEMElementResult>();

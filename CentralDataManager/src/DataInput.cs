@@ -337,19 +337,19 @@ namespace CentralDataManager
                 if (UserNodes.Count < 3)
                     return false;
                 List<Point> validPoints = new List<Point>();
-                foreach (var item in UserNodes)
+                foreach (var node in UserNodes)
                 {
                     bool isPointValid = true;
-                    foreach (Point array in validPoints)
+                    foreach (Point validPoint in validPoints)
                     {
                         // Exact floating-point comparison, so nodes that are nearly coincident
                         // count as distinct.
-                        if (array.X == item.X && array.Y == item.Y)
+                        if (validPoint.X == node.X && validPoint.Y == node.Y)
                             isPointValid = false;
                     }
                     if (isPointValid)
                     {
-                        validPoints.Add(new Point(item.X, item.Y));
+                        validPoints.Add(new Point(node.X, node.Y));
                     }
                     if (validPoints.Count >= 3)
                         break;

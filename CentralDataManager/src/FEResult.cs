@@ -16,7 +16,7 @@ namespace CentralDataManager
         }
 
         public Lastfall Lastfall { get; }
-        public OOFEMResultNew OOFEMResult { get; set; }
+        public OOFEMResult OOFEMResult { get; set; }
         public FEResult FEResult { get; } = new FEResult();
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace CentralDataManager
         }
 
         public LastfallKombination Lastfallkombination { get; }
-        public OOFEMResultNew OOFEMResult { get; set; }
+        public OOFEMResult OOFEMResult { get; set; }
         public FEResult FEResult { get; } = new FEResult();
     }
 

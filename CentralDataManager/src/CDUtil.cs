@@ -22,9 +22,9 @@ namespace CentralDataManager
         {
             foreach (var lastfall in DataManager.Instance.Input.Lastfälle)
             {
-                foreach (var item in lastfall.EdgeLoads)
+                foreach (var edgeLoad in lastfall.EdgeLoads)
                 {
-                    if (item.Edge == edge)
+                    if (edgeLoad.Edge == edge)
                         return true;
                 }
             }
@@ -94,30 +94,30 @@ namespace CentralDataManager
         /// Covers edges with a bearing and edges whose BeamOrSpring is a spring. Edges carrying a
         /// beam are left out. The returned list is in the node order of GetEdgePointIDs.
         /// </summary>
-        public static Dictionary<EdgeModel, List<double>> GetVerformungenperEdge(object mSelectedLastfallLFK, AxisType axis)
+        public static Dictionary<EdgeModel, List<double>> GetAllEdgeReactions(object lastfallOrLfk, AxisType axis)
         {
-            Dictionary<EdgeModel, List<double>> aufliegerVerformungen = new Dictionary<EdgeModel, List<double>>();
+            Dictionary<EdgeModel, List<double>> auflagerReaktionen = new Dictionary<EdgeModel, List<double>>();
             List<EdgeModel> aufliegendeKanten =
                 DataManager.Instance.Input.UserEdges
                 .Where(e => e.HasBearing || (e.HasBeamOrSpring && e.BeamOrSpring is SpringModel)).ToList();
             if (aufliegendeKanten.Count > 0)
             {
-                foreach (EdgeModel item in aufliegendeKanten)
+                foreach (EdgeModel edge in aufliegendeKanten)
                 {
                     // If the selection is neither a load case nor a combination, the dispatcher
                     // returns null and .Values throws.
-                    var values = GetReactionsForEdge(item, mSelectedLastfallLFK, axis).Values.ToList();
-                    aufliegerVerformungen.Add(item, values);
+                    var values = GetReactionsForEdge(edge, lastfallOrLfk, axis).Values.ToList();
+                    auflagerReaktionen.Add(edge, values);
                 }
             }
-            return aufliegerVerformungen;
+            return auflagerReaktionen;
         }
 
         /// <summary>
         /// Only nodes with a bearing or a spring are included. The dictionary is keyed by node
         /// reference.
         /// </summary>
-        public static Dictionary<NodeModel, double> GetAllNodeReactions(object mSelectedLastfallLFK, AxisType axis)
+        public static Dictionary<NodeModel, double> GetAllNodeReactions(object lastfallOrLfk, AxisType axis)
         {
             Dictionary<NodeModel, double> ergebnisse = new Dictionary<NodeModel, double>();
             List<NodeModel> aufliegendeNodes =
@@ -125,10 +125,10 @@ namespace CentralDataManager
                 .Where(n => n.HasBearing || n.HasSpring).ToList();
             if (aufliegendeNodes.Count > 0)
             {
-                foreach (NodeModel item in aufliegendeNodes)
+                foreach (NodeModel node in aufliegendeNodes)
                 {
-                    var ergebnis = GetReactionForNode(item, mSelectedLastfallLFK, axis);
-                    ergebnisse.Add(item, ergebnis);
+                    var ergebnis = GetReactionForNode(node, lastfallOrLfk, axis);
+                    ergebnisse.Add(node, ergebnis);
                 }
             }
             return ergebnisse;
@@ -171,7 +171,7 @@ namespace CentralDataManager
 
             // The edge is split into inner-vertex count plus one equal segments. For example, a 6
             // m edge with 2 inner vertices gives segments of 2 m.
-            var singleNodeLength = (edge.Length / (edge.SegmentInnerVertices.Count + 1));
+            var segmentLength = (edge.Length / (edge.SegmentInnerVertices.Count + 1));
             for (int i = 0; i < nodeIDs.Count; i++)
             {
                 int nodeID = nodeIDs[i];
@@ -193,9 +193,9 @@ namespace CentralDataManager
                 if (node != null && node.HasSpring)
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000);
                 else if (i == 0 || i == nodeIDs.Count - 1)
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (singleNodeLength / 2));
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (segmentLength / 2));
                 else
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength);
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / segmentLength);
             }
             return reactionsdictionaryToReturn;
         }
@@ -214,7 +214,7 @@ namespace CentralDataManager
 
             List<int> nodeIDs = GetEdgePointIDs(edge);
 
-            var singleNodeLength = (edge.Length / (edge.SegmentInnerVertices.Count + 1));
+            var segmentLength = (edge.Length / (edge.SegmentInnerVertices.Count + 1));
             for (int i = 0; i < nodeIDs.Count; i++)
             {
                 int nodeID = nodeIDs[i];
@@ -232,9 +232,9 @@ namespace CentralDataManager
                 if (node != null && node.HasSpring)
                     reactionsdictionaryToReturn.Add(nodeID, res * 1000);
                 else if (i == 0 || i == nodeIDs.Count - 1)
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (singleNodeLength / 2));
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / (segmentLength / 2));
                 else
-                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / singleNodeLength);
+                    reactionsdictionaryToReturn.Add(nodeID, res * 1000 / segmentLength);
             }
             return reactionsdictionaryToReturn;
         }

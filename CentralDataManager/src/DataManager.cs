@@ -108,21 +108,21 @@ namespace CentralDataManager
             }
             if (copyLoads)
             {
-                foreach (Lastfall item in Input.Lastfälle)
+                foreach (Lastfall lastfall in Input.Lastfälle)
                 {
                     // The loop runs backwards so that loads appended during the loop are not
                     // visited again. This stops a copy from being cloned a second time.
-                    for (int i = item.PointLoads.Count - 1; i >= 0; i--)
+                    for (int i = lastfall.PointLoads.Count - 1; i >= 0; i--)
                     {
-                        var itemLPoint = item.PointLoads[i];
-                        if (itemLPoint.Node == original)
+                        var originalLoad = lastfall.PointLoads[i];
+                        if (originalLoad.Node == original)
                         {
                             var pLoad = new Punktlast();
                             pLoad.Node = nodeToReturn;
-                            pLoad.Dw = itemLPoint.Dw;
-                            pLoad.Ru = itemLPoint.Ru;
-                            pLoad.Rv = itemLPoint.Rv;
-                            item.PointLoads.Add(pLoad);
+                            pLoad.Dw = originalLoad.Dw;
+                            pLoad.Ru = originalLoad.Ru;
+                            pLoad.Rv = originalLoad.Rv;
+                            lastfall.PointLoads.Add(pLoad);
                         }
                     }
                 }
@@ -153,19 +153,19 @@ namespace CentralDataManager
             }
             if (copyLoads)
             {
-                foreach (Lastfall item in Input.Lastfälle)
+                foreach (Lastfall lastfall in Input.Lastfälle)
                 {
-                    for (int i = item.EdgeLoads.Count - 1; i >= 0; i--)
+                    for (int i = lastfall.EdgeLoads.Count - 1; i >= 0; i--)
                     {
-                        var itemLLast = item.EdgeLoads[i];
-                        if (itemLLast.Edge == originalEdge)
+                        var originalLoad = lastfall.EdgeLoads[i];
+                        if (originalLoad.Edge == originalEdge)
                         {
                             var eLoad = new Linienlast();
                             eLoad.Edge = edge;
-                            eLoad.Dw = itemLLast.Dw;
-                            eLoad.Ru = itemLLast.Ru;
-                            eLoad.Rv = itemLLast.Rv;
-                            item.EdgeLoads.Add(eLoad);
+                            eLoad.Dw = originalLoad.Dw;
+                            eLoad.Ru = originalLoad.Ru;
+                            eLoad.Rv = originalLoad.Rv;
+                            lastfall.EdgeLoads.Add(eLoad);
                         }
                     }
                 }
