@@ -91,13 +91,12 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Lastfallkombination",
+            return new XElement("Lastfallkombination",
                           new XElement("ID", mID),
                           new XElement("Name", mName),
                           new XElement("LastfälleMitFaktor", LastfälleMitFaktor.Select(lmf => new XElement("LastfallMitFaktor",
                               new XElement("LastfallID", lmf.CurrentLastfall.ID),
                               new XElement("Sicherheitsfaktor", lmf.Sicherheitsfaktor.ToString(Globals.CurrentCulture))))));
-            return root;
         }
         /// <summary>
         /// Load cases must be loaded first; IDs with no matching load case are skipped.

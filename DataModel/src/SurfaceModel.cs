@@ -221,13 +221,12 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Surface",
+            return new XElement("Surface",
                           new XElement("ID", ID),
                           new XElement("Name", mSurfaceName),
                           new XElement("IsMasterSurface", mIsMasterSurface.ToString()),
                           new XElement("Edges", SurfaceEdges.Select(e => new XElement("EdgeID", e.ID))),
                           CustomConcreteSettings.SerializeToXML());
-            return root;
         }
         /// <summary>
         /// IsMasterSurface is read before the concrete data, so a master surface fills

@@ -115,13 +115,12 @@ namespace DataModel
 
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Spring",
+            return new XElement("Spring",
                           new XElement("ID", ID),
                           new XElement("Name", Name),
                           new XElement("StiffnessFz", mStiffnessFz.ToString(Globals.CurrentCulture)),
                           new XElement("StiffnessMx", mStiffnessMx.ToString(Globals.CurrentCulture)),
                           new XElement("StiffnessMy", mStiffnessMy.ToString(Globals.CurrentCulture)));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

@@ -53,8 +53,7 @@ namespace DataModel
 
         public new XElement SerializeToXML()
         {
-            XElement root = new XElement("Flächenlast", base.SerializeToXML(), new XElement("FlächenID", SurfaceID));
-            return root;
+            return new XElement("Flächenlast", base.SerializeToXML(), new XElement("FlächenID", SurfaceID));
         }
         /// <summary>
         /// Surfaces are loaded before load cases, so the surface is found again by its ID here.

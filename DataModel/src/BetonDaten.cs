@@ -105,14 +105,13 @@ namespace DataModel
 
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("BetonDaten",
+            return new XElement("BetonDaten",
                           new XElement("ConcreteClass", mConcreteClass),
                           new XElement("Thickness", mThickness.ToString(Globals.CurrentCulture)),
                           new XElement("d_x_o", md_x_o.ToString(Globals.CurrentCulture)),
                           new XElement("d_x_u", md_x_u.ToString(Globals.CurrentCulture)),
                           new XElement("d_y_o", md_y_o.ToString(Globals.CurrentCulture)),
                           new XElement("d_y_u", md_y_u.ToString(Globals.CurrentCulture)));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

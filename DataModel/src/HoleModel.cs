@@ -89,11 +89,10 @@ namespace DataModel
 
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Hole",
+            return new XElement("Hole",
                           new XElement("ID", ID),
                           new XElement("X", mX.ToString(Globals.CurrentCulture)),
                           new XElement("Y", mY.ToString(Globals.CurrentCulture)));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

@@ -56,8 +56,7 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Punktlast", base.SerializeToXML(), new XElement("PunktID", mNode.ID));
-            return root;
+            return new XElement("Punktlast", base.SerializeToXML(), new XElement("PunktID", mNode.ID));
         }
         /// <summary>
         /// Only NodeID is restored; Node stays as set by the constructor until bound again.

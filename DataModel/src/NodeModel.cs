@@ -221,13 +221,12 @@ namespace DataModel
         /// </summary>
         public new XElement SerializeToXML()
         {
-            XElement root = new XElement("Node",
+            return new XElement("Node",
                           new XElement("ID", ID),
                           new XElement("X", mX.ToString(Globals.CurrentCulture)),
                           new XElement("Y", mY.ToString(Globals.CurrentCulture)),
                           new XElement("Spring", HasSpring ? mSpring.ID : -1),
                           base.SerializeToXML());
-            return root;
         }
 
         /// <summary>

@@ -196,7 +196,7 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Beam",
+            return new XElement("Beam",
                           new XElement("ID", ID),
                           new XElement("Name", Name),
                           new XElement("A", mA.ToString(Globals.CurrentCulture)),
@@ -210,7 +210,6 @@ namespace DataModel
                           new XElement("BeamType", mBeamType.ToString()),
                           new XElement("BeamInputMode", mBeamInputMode.ToString()),
                           new XElement("BeamConcreteClass", mBeamConcreteClass?.ShortName));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

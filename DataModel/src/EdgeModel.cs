@@ -354,12 +354,11 @@ namespace DataModel
         /// </summary>
         public string EdgeLcsString()
         {
-            double x_len = Math.Round(EndNode.X - StartNode.X,3);
-            double y_len = Math.Round(EndNode.Y - StartNode.Y,3);
-            Util.Vector v = new Util.Vector(x_len, y_len);
+            double dx = Math.Round(EndNode.X - StartNode.X,3);
+            double dy = Math.Round(EndNode.Y - StartNode.Y,3);
+            Util.Vector v = new Util.Vector(dx, dy);
             Util.Vector rotated = v.Rotate(90);
-            string s = string.Format("lcs 6 {0} {1} 0 {2} {3} 0 ", v.X, v.Y, rotated.X, rotated.Y);
-            return s;
+            return string.Format("lcs 6 {0} {1} 0 {2} {3} 0 ", v.X, v.Y, rotated.X, rotated.Y);
         }
 
         /// <summary>
@@ -411,14 +410,13 @@ namespace DataModel
                 }
             }
             
-            XElement root = new XElement("Edge",
+            return new XElement("Edge",
                           new XElement("ID", ID),
                           new XElement("StartNodeID", StartNode.ID),
                           new XElement("EndNodeID", EndNode.ID),
                           new XElement("Spring", id_spring.ToString()),
                           new XElement("Beam", id_beam.ToString()),
                           base.SerializeToXML());
-            return root;
         }
 
         /// <summary>

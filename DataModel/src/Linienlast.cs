@@ -59,8 +59,7 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Linienlast", base.SerializeToXML(), new XElement("LinienID", mEdge.ID));
-            return root;
+            return new XElement("Linienlast", base.SerializeToXML(), new XElement("LinienID", mEdge.ID));
         }
 
         /// <summary>
@@ -149,11 +148,10 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Last", 
+            return new XElement("Last", 
                             new XElement("Dw", mDw.ToString(Globals.CurrentCulture)),
                             new XElement("Ru", mRu.ToString(Globals.CurrentCulture)),
                             new XElement("Rv", mRv.ToString(Globals.CurrentCulture)));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

@@ -299,7 +299,7 @@ namespace DataModel
         /// </summary>
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Lastfall",
+            return new XElement("Lastfall",
                           new XElement("ID", mID),
                           new XElement("Name", mName),
                           new XElement("Typ", LastfallArt.ToString()),
@@ -308,7 +308,6 @@ namespace DataModel
                           new XElement("Punktlasten", PointLoads.Select(pl => pl.SerializeToXML())),
                           new XElement("Linienlasten", EdgeLoads.Select(el => el.SerializeToXML())),           
                           new XElement("Flächenlasten", BodyLoads.Select(fl => fl.SerializeToXML())));
-            return root;
         }
         public void DeserializeFromXML(XElement root)
         {

@@ -14,11 +14,10 @@ namespace DataModel
 
         public XElement SerializeToXML()
         {
-            XElement root = new XElement("Lager",
+            return new XElement("Lager",
                           new XElement("Dw", CurrentLager.Dw.ToString()),
                           new XElement("Ru", CurrentLager.Ru.ToString()),
                           new XElement("Rv", CurrentLager.Rv.ToString()));
-            return root;
         }
 
         /// <summary>
