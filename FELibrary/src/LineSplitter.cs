@@ -18,8 +18,6 @@ namespace FELibrary
         /// <returns>Liste der End- UND Startpunkt einschließenden Teilstücke</returns>
         public static List<Point> SplitLine(Point startPoint, Point endPoint, int numberOfSegments)
         {
-            //Gesamtlänge
-            double length = Math.Sqrt(Math.Pow(endPoint.X - startPoint.X, 2) + Math.Pow(endPoint.Y - startPoint.Y, 2));
             double diffX = endPoint.X - startPoint.X;
             double diffY = endPoint.Y - startPoint.Y;
 

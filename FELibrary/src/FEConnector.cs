@@ -80,9 +80,9 @@ namespace FELibrary
                     (lastfallOrLfk as DataModel.LastfallKombination).RawResultData = fileContent;
                 }
 
-                FEParser io = new FEParser();
+                FEParser parser = new FEParser();
                 logger.Info("Parsing OOFEM result");
-                OOFEMResult ooResult = io.Parse(fileContent);
+                OOFEMResult ooResult = parser.Parse(fileContent);
                 logger.Info("Calculating Verformung");
                 ooResult.CalculateVerformung();
                 logger.Info("OOFEM finished, returning result");

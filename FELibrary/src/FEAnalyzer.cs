@@ -289,8 +289,8 @@ namespace FELibrary
             double d_o_2 = betondaten.d_y_o / 100;
 
             double as_x_u = feresult.As_u_x_zug;
-            double as_x_o = feresult.As_u_y_zug;
-            double as_y_u = feresult.As_o_x_zug;
+            double as_y_u = feresult.As_u_y_zug;
+            double as_x_o = feresult.As_o_x_zug;
             double as_y_o = feresult.As_o_y_zug;
 
             // Resultant shear force. It is zero when both vx and vy are zero, and vrdc4 below then
@@ -307,7 +307,7 @@ namespace FELibrary
             // Mean effective depth: thickness minus the mean of the four layer distances. For 0.25
             // m with 0.03 m distances, d_z = 0.22 m.
             double d_z = thickness - (d_o_1 + d_u_1 + d_o_2 + d_u_2) / 4;
-            double d = 0;
+            double as_l = 0;
 
             double zMax = 0.9 * d_z;
             double zMin1 = d_z - (d_o_1 + d_o_2 + d_u_1 + d_u_2) / 4 - 0.03;
@@ -333,17 +333,17 @@ namespace FELibrary
             }
             as_x_u_a = Math.Pow(Math.Cos(alpha_1), 2) * as_x_u;
 
-            if (as_x_o > 0)
+            if (as_y_u > 0)
             {
                 alpha_2 = Math.Abs(Math.PI / 2 - alpha_m);
             }
-            as_y_u_a = Math.Pow(Math.Cos(alpha_2), 2) * as_x_o;
+            as_y_u_a = Math.Pow(Math.Cos(alpha_2), 2) * as_y_u;
 
-            if (as_y_u > 0)
+            if (as_x_o > 0)
             {
                 alpha_3 = Math.Abs(alpha_m);
             }
-            as_x_o_a = Math.Pow(Math.Cos(alpha_3), 2) * as_y_u;
+            as_x_o_a = Math.Pow(Math.Cos(alpha_3), 2) * as_x_o;
 
             if (as_y_o > 0)
             {
@@ -351,8 +351,8 @@ namespace FELibrary
             }
             as_y_o_a = Math.Pow(Math.Cos(alpha_4), 2) * as_y_o;
 
-            // d here is the effective longitudinal steel area in cm²/m, not a depth.
-            d = as_x_u_a + as_y_u_a + as_x_o_a + as_y_o_a;
+            // as_l is the effective longitudinal steel area in cm²/m.
+            as_l = as_x_u_a + as_y_u_a + as_x_o_a + as_y_o_a;
 
             // Size factor k = 1 + sqrt(0.2/d), capped at 2. For d_z = 0.2, k = 2; for d_z = 0.8, k
             // = 1.5.
@@ -392,9 +392,9 @@ namespace FELibrary
             double roL = 0;
             // Reinforcement ratio: area in cm² divided by 10000 to get m², then divided by the
             // section depth. It is capped at 0.02.
-            if ((d / (beta * d_z * 10000)) <= 0.02)
+            if ((as_l / (beta * d_z * 10000)) <= 0.02)
             {
-                roL = d / (beta * d_z * 10000);
+                roL = as_l / (beta * d_z * 10000);
             }
             else
             {
@@ -541,7 +541,7 @@ namespace FELibrary
                 as_min = Math.Max(as_min1, as_min2);
             }
 
-            double pi = 3.141592653589793;
+            double pi = Math.PI;
 
             //dreh
 
@@ -657,7 +657,7 @@ namespace FELibrary
             // X reinforcement is designed for mx and Y reinforcement for my. Each call sizes one
             // direction only.
             double m = bewehrungsRichtung == BewehrungsRichtung.X ? mx : my;
-            double temp1 = m - bg;
+            double m_excess = m - bg;
             double lookupValueM = 0;
             // A non-positive moment leaves the lookup at 0. That results in zero reinforcement
             // rather than a negative area.
@@ -676,26 +676,24 @@ namespace FELibrary
             {
                 if(lookupValueM >= 0.01 && lookupValueM < 0.30)
                 {
-                    // test1 and test2 are the neighbouring table keys. Math.Floor and Math.Ceiling
+                    // muLower and muUpper are the neighbouring table keys. Math.Floor and Math.Ceiling
                     // keep both within 0.01..0.30 for this branch.
-                    double test1 = Math.Floor((double)(100 * lookupValueM)) / 100;
-                    double test2 = Math.Ceiling((double)(100 * lookupValueM)) / 100;
+                    double muLower = Math.Floor(100 * lookupValueM) / 100;
+                    double muUpper = Math.Ceiling(100 * lookupValueM) / 100;
 
-                    double test3 = Bemessung.omegaTable[test1][0];
-                    double test4 = Bemessung.omegaTable[test2][0];
-                    double omegatemp;
-                    // When mu lands exactly on a key, test1 equals test2. Skipping the
+                    double omegaLower = Bemessung.omegaTable[muLower][0];
+                    double omegaUpper = Bemessung.omegaTable[muUpper][0];
+                    // When mu lands exactly on a key, muLower equals muUpper. Skipping the
                     // interpolation then avoids dividing zero by zero.
-                    if (test3 != test4)
+                    if (omegaLower != omegaUpper)
                     {
-                        omegatemp = test3 + ((test4 - test3) / (test2 - test1) * (lookupValueM - test1));
+                        omega = omegaLower + ((omegaUpper - omegaLower) / (muUpper - muLower) * (lookupValueM - muLower));
                     }
                     else
                     {
-                        omegatemp = test3;
+                        omega = omegaLower;
                     }
 
-                    omega = omegatemp;
                     // As = omega*d*fcd/fyd. The factor 10000 turns m² into cm² per metre width.
                     as_sx = 10000 * omega * d * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s);
 
@@ -707,15 +705,15 @@ namespace FELibrary
                 else
                 {
                     // Between 0.30 and 0.38, omega is held at its limit 0.3643. The excess moment
-                    // temp1 is carried by extra tension steel and by compression steel chi at
+                    // m_excess is carried by extra tension steel and by compression steel chi at
                     // lever arm d - d_2.
                     if(lookupValueM >= 0.30 && lookupValueM < 0.38)
                     {
                         omega = 0.3643;
-                        as_sx = 10000 * omega * d * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + (10000 * temp1 / (d - d_2) / (f_yk / norm.Gamma_s));
+                        as_sx = 10000 * omega * d * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + (10000 * m_excess / (d - d_2) / (f_yk / norm.Gamma_s));
                         // The compression steel stress follows from a strain linear in (d - d_2)/d
                         // with modulus 200000. chi is area, scaled like as_sx.
-                        chi = 10000 * temp1 / (d - d_2) / (200000 * ((((d - d_2) / d) * 0.00778000) + -0.00428));
+                        chi = 10000 * m_excess / (d - d_2) / (200000 * ((((d - d_2) / d) * 0.00778000) + -0.00428));
 
                     }
                     else
@@ -823,7 +821,6 @@ namespace FELibrary
             double as_min = 0;
             double as_main = 0; 
             double chi = 0, lookupValueM = 0;
-            FEBeamValue gausspoint = new FEBeamValue();
 
             // Positive moments use d = h - d_r, and negative moments use h - d_l and are designed
             // for their magnitude. A zero moment leaves as_main and as_min at 0.
@@ -833,8 +830,8 @@ namespace FELibrary
 
                 as_min = Math.Pow(h, 2) * b * fctm / d_x / 6 / f_yk * 10000;
 
-                double temp1 = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);  
-                double temp2 = my - temp1;
+                double m_lim = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);  
+                double m_excess = my - m_lim;
                     
                 // Unlike the slab, the beam normalises by width b, so areas are absolute in cm²,
                 // not per metre.
@@ -846,21 +843,19 @@ namespace FELibrary
                 else if (lookupValueM >= 0.01 && lookupValueM < 0.30)
                 {
                     double omega;
-                    double test1 = Math.Floor((double)(100 * lookupValueM)) / 100;
-                    double test2 = Math.Ceiling((double)(100 * lookupValueM)) / 100;
+                    double muLower = Math.Floor(100 * lookupValueM) / 100;
+                    double muUpper = Math.Ceiling(100 * lookupValueM) / 100;
 
-                    double test3 = Bemessung.omegaTable[test1][0];
-                    double test4 = Bemessung.omegaTable[test2][0];
-                    double omegatemp;
-                    if (test3 != test4)
+                    double omegaLower = Bemessung.omegaTable[muLower][0];
+                    double omegaUpper = Bemessung.omegaTable[muUpper][0];
+                    if (omegaLower != omegaUpper)
                     {
-                        omegatemp = test3 + ((test4 - test3) / (test2 - test1) * (lookupValueM - test1));
+                        omega = omegaLower + ((omegaUpper - omegaLower) / (muUpper - muLower) * (lookupValueM - muLower));
                     }
                     else
                     {
-                        omegatemp = test3;
+                        omega = omegaLower;
                     }
-                    omega = omegatemp;
 
                     as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s);
 
@@ -874,8 +869,8 @@ namespace FELibrary
                     double omega = 0.3643;
                     // The excess moment above the limit is carried at lever arm d - d_l by
                     // additional tension steel.
-                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * temp2 / (d - d_l) / (f_yk / norm.Gamma_s);
-                    chi = 10000 * temp2 / (d - d_l) / b / (200000 * (((d - d_l) / d) * 0.00778000 + -0.00428));
+                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * m_excess / (d - d_l) / (f_yk / norm.Gamma_s);
+                    chi = 10000 * m_excess / (d - d_l) / b / (200000 * (((d - d_l) / d) * 0.00778000 + -0.00428));
                 }
                 else
                 {
@@ -888,8 +883,8 @@ namespace FELibrary
                 d_x = 0.9 * d;                
                 as_min = Math.Pow(h, 2) * b * fctm / d_x / 6 / f_yk * 10000;
 
-                double temp1 = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);
-                double temp2 = my - temp1;
+                double m_lim = 0.296 * b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c);
+                double m_excess = my - m_lim;
                     
                 lookupValueM = Math.Round(my / (b * Math.Pow(d, 2) * (fck * norm.Alpha_cc / norm.Gamma_c)), 4);
                 if (lookupValueM < 0.01)
@@ -899,21 +894,19 @@ namespace FELibrary
                 else if (lookupValueM >= 0.01 && lookupValueM < 0.30)
                 {
                     double omega;
-                    double test1 = Math.Floor((double)(100 * lookupValueM)) / 100;
-                    double test2 = Math.Ceiling((double)(100 * lookupValueM)) / 100;
+                    double muLower = Math.Floor(100 * lookupValueM) / 100;
+                    double muUpper = Math.Ceiling(100 * lookupValueM) / 100;
 
-                    double test3 = Bemessung.omegaTable[test1][0];
-                    double test4 = Bemessung.omegaTable[test2][0];
-                    double omegatemp;
-                    if (test3 != test4)
+                    double omegaLower = Bemessung.omegaTable[muLower][0];
+                    double omegaUpper = Bemessung.omegaTable[muUpper][0];
+                    if (omegaLower != omegaUpper)
                     {
-                        omegatemp = test3 + ((test4 - test3) / (test2 - test1) * (lookupValueM - test1));
+                        omega = omegaLower + ((omegaUpper - omegaLower) / (muUpper - muLower) * (lookupValueM - muLower));
                     }
                     else
                     {
-                        omegatemp = test3;
+                        omega = omegaLower;
                     }
-                    omega = omegatemp;
 
                     as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s);
 
@@ -925,8 +918,8 @@ namespace FELibrary
                 else if (lookupValueM >= 0.30 && lookupValueM < 0.38)
                 {
                     double omega = 0.3643;
-                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * temp2 / (d - d_r) / (f_yk / norm.Gamma_s);
-                    chi = 10000 * temp2 / (d - d_r) / b / (200000 * (((d - d_r) / d) * 0.00778000 + -0.00428));
+                    as_main = 10000 * omega * d * b * (fck * norm.Alpha_cc / norm.Gamma_c) / (f_yk / norm.Gamma_s) + 10000 * m_excess / (d - d_r) / (f_yk / norm.Gamma_s);
+                    chi = 10000 * m_excess / (d - d_r) / b / (200000 * (((d - d_r) / d) * 0.00778000 + -0.00428));
                 }
                 else
                 {
@@ -939,7 +932,6 @@ namespace FELibrary
             {
                as_main = as_min;
             }
-            gausspoint.As_main = as_main;
             return as_main;            
         }
 
@@ -954,7 +946,6 @@ namespace FELibrary
             double d_r = beam.BewehrungsabstandOben / 100;
             double f_yk = 500;
             double fck = beam.BeamConcreteClass.fck;
-            double as_x_u = as_main;
             double d;
             double zMax;
             if(my > 0){
@@ -991,9 +982,9 @@ namespace FELibrary
             }
 
             double roL = 0;
-            if (as_x_u / (b * d * 10000) <= 0.02)
+            if (as_main / (b * d * 10000) <= 0.02)
             {
-                roL = as_x_u / (b * d * 10000);
+                roL = as_main / (b * d * 10000);
             }
             else
             {

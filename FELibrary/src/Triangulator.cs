@@ -111,7 +111,7 @@ namespace FELibrary
         /// Refines the current mesh so, that the longest edge lenght is below maxEdgeLength
         /// </summary>
         /// <param name="maxEdgeLength"></param>
-        private void RefineMesh(double maxEdgeLength, QualityOptions polyOptions)
+        private void RefineMesh(double maxEdgeLength, QualityOptions qualityOptions)
         {
             if (currentMesh == null || currentMeshStatistics == null) return;
 
@@ -122,23 +122,23 @@ namespace FELibrary
             {
                 // Refine and Update change the mesh and its statistics in place, so the fallback
                 // builds the previous mesh again from the geometry with the area limit it had.
-                double previousMaximumArea = polyOptions.MaximumArea;
+                double previousMaximumArea = qualityOptions.MaximumArea;
 
                 while(currentMeshStatistics.LongestEdge > maxEdgeLength)
                 {
                     // Each step allows at most 85 % of the current largest triangle area, so the
                     // edges shrink until the limit is reached.
-                    polyOptions.MaximumArea = currentMeshStatistics.LargestArea * 0.85;
-                    currentMesh.Refine(polyOptions, false);
+                    qualityOptions.MaximumArea = currentMeshStatistics.LargestArea * 0.85;
+                    currentMesh.Refine(qualityOptions, false);
                     smoother.Smooth(currentMesh);
                     currentMeshStatistics.Update((TriangleNet.Mesh)currentMesh,5);
 
                     //Brich ab, wenn es zu groß wird, und nimm das vorherige Netz
                     if (!IsMeshsizeWithinLimits())
                     {
-                        polyOptions.MaximumArea = previousMaximumArea;
-                        currentMesh = new GenericMesher().Triangulate(currentGeo, new ConstraintOptions { ConformingDelaunay = true }, polyOptions);
-                        currentMesh.Refine(polyOptions, false);
+                        qualityOptions.MaximumArea = previousMaximumArea;
+                        currentMesh = new GenericMesher().Triangulate(currentGeo, new ConstraintOptions { ConformingDelaunay = true }, qualityOptions);
+                        currentMesh.Refine(qualityOptions, false);
                         smoother.Smooth(currentMesh);
                         currentMeshStatistics.Update((TriangleNet.Mesh)currentMesh, 5);
                         return;
@@ -201,7 +201,6 @@ namespace FELibrary
         {
             foreach (EdgeModel eEdge in DataManager.Instance.Input.UserEdges.ToList())
             {
-                Lager iLager = eEdge.CurrentLager;
                 // Cleared each run because the inner vertices are rebuilt with every
                 // triangulation.
                 eEdge.SegmentInnerVertices.Clear();

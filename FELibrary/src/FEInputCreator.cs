@@ -213,7 +213,7 @@ namespace FELibrary
             }
 
 
-            Dictionary<EdgeModel, int> beamAbsindungsknotenMap = new Dictionary<EdgeModel, int>();
+            Dictionary<EdgeModel, int> beamRefNodeMap = new Dictionary<EdgeModel, int>();
             foreach (EdgeModel edge in dm.Input.UserEdges)
             {
                 if (edge.HasBeamOrSpring && edge.BeamOrSpring is BeamModel)
@@ -226,7 +226,7 @@ namespace FELibrary
                     sb.Append($"node {newNodeID} coords 3 {edge.GetRefNode().X} {edge.GetRefNode().Y} 0");
                     sb.AppendLine();
 
-                    beamAbsindungsknotenMap.Add(edge, newNodeID);
+                    beamRefNodeMap.Add(edge, newNodeID);
                 }
             }
 
@@ -241,7 +241,7 @@ namespace FELibrary
             Dictionary<int, int> loadIds = new Dictionary<int, int>();//MaterialID, LoadID
             List<string> deadWeights = new List<string>();
 
-            int currentTriangleID = -1;
+            int currentElementID = -1;
 
 
             foreach (TriangleElement tri in dm.Output.TriangleResult.CurrentTriangles.Values)
@@ -272,8 +272,6 @@ namespace FELibrary
                 if (materialIds.ContainsKey(materialString))
                 {
                     materialID = materialIds[materialString];
-                    //Load ID
-                    var loadID = loadIds[materialID];
                 }
                 else
                 {
@@ -292,14 +290,14 @@ namespace FELibrary
 
                 sb.AppendLine(String.Format("cctplate {0} nodes 3 {1} {2} {3} crossSect {4} mat {5} bodyLoads 1 {6}", tri.ID + 1, tri.BaseTriangle.P0 + 1, tri.BaseTriangle.P1 + 1, tri.BaseTriangle.P2 + 1, crossSectionID, materialID, loadIds[materialID]));
 
-                currentTriangleID = Math.Max(tri.ID + 1, currentTriangleID); //Numerierung in OOFEM beginnt bei 1 und nich bei 0
+                currentElementID = Math.Max(tri.ID + 1, currentElementID); //Numerierung in OOFEM beginnt bei 1 und nich bei 0
             }
 
 
             if (dm.Input.IstBodenplatte == true)
             {
-                //Dreiecke für die Bettung hinzufügen, alle IDs um den currentTriangleID Wert erhöht.
-                int numberTri = currentTriangleID;
+                //Dreiecke für die Bettung hinzufügen, alle IDs um den currentElementID Wert erhöht.
+                int numberTri = currentElementID;
 
                 // Subsoil triangles reuse the plate nodes and get element numbers shifted by the
                 // highest plate element number, so that the numbers do not clash.
@@ -320,46 +318,46 @@ namespace FELibrary
                     //Winkler nur drunter die Struktur wird auch dargestellt
                     sb.AppendLine(String.Format("tria1platesubsoil {0} nodes 3 {1} {2} {3} crossSect {4} mat {5}", newTriangleElementNumber, tri.BaseTriangle.P0 + 1, tri.BaseTriangle.P1 + 1, tri.BaseTriangle.P2 + 1, subsoilStructureCrossSection, subsoilStructureMatId));
 
-                    currentTriangleID = Math.Max(currentTriangleID, tri.ID + numberTri + 1); ; //Numerierung in OOFEM beginnt bei 1 und nich bei 0
+                    currentElementID = Math.Max(currentElementID, tri.ID + numberTri + 1); ; //Numerierung in OOFEM beginnt bei 1 und nich bei 0
                 }
             }
 
-            int connectedNodeSpringIndex = 0;
+            int springElementCount = 0;
             dm.Output.ConnectedNodeSpringIDs.Clear();
             foreach (var item in springNodeVertexMap)
             {
-                var id1 = item.Key;
+                var springNodeNumber = item.Key;
                 var v = item.Value;
 
-                dm.Output.ConnectedNodeSpringIDs.Add(id1, v.ID + 1);
+                dm.Output.ConnectedNodeSpringIDs.Add(springNodeNumber, v.ID + 1);
 
                 if (v.StiffnessFz != 0)
                 {
                     // Spring elements continue the element numbering after plates and subsoil. One
                     // element is added per nonzero stiffness, with up to three per node.
-                    currentTriangleID++;
-                    connectedNodeSpringIndex++;
-                    sb.AppendLine($"Spring {currentTriangleID} nodes 2 {id1} {v.ID + 1} mode 4 orientation 3 0 0 1 k {v.StiffnessFz}");
+                    currentElementID++;
+                    springElementCount++;
+                    sb.AppendLine($"Spring {currentElementID} nodes 2 {springNodeNumber} {v.ID + 1} mode 4 orientation 3 0 0 1 k {v.StiffnessFz}");
                 }
                 if (v.StiffnessMx != 0)
                 {
-                    currentTriangleID++;
-                    connectedNodeSpringIndex++;
-                    sb.AppendLine($"Spring {currentTriangleID} nodes 2 {id1} {v.ID + 1} mode 5 orientation 3 1 0 0 k {v.StiffnessMx}");
+                    currentElementID++;
+                    springElementCount++;
+                    sb.AppendLine($"Spring {currentElementID} nodes 2 {springNodeNumber} {v.ID + 1} mode 5 orientation 3 1 0 0 k {v.StiffnessMx}");
                 }
                 if (v.StiffnessMy != 0)
                 {
-                    currentTriangleID++;
-                    connectedNodeSpringIndex++;
-                    sb.AppendLine($"Spring {currentTriangleID} nodes 2 {id1} {v.ID + 1} mode 5 orientation 3 0 1 0 k {v.StiffnessMy}");
+                    currentElementID++;
+                    springElementCount++;
+                    sb.AppendLine($"Spring {currentElementID} nodes 2 {springNodeNumber} {v.ID + 1} mode 5 orientation 3 0 1 0 k {v.StiffnessMy}");
                 }
             }
 
             //Balken
             List<BeamInput> beams = BeamBuilder.GetBeams();
 
-            Dictionary<BeamInput, int> crossSectionIDs = new Dictionary<BeamInput, int>();
-            Dictionary<BeamInput, int> materialIDs = new Dictionary<BeamInput, int>();
+            Dictionary<BeamInput, int> beamCrossSectionIDs = new Dictionary<BeamInput, int>();
+            Dictionary<BeamInput, int> beamMaterialIDs = new Dictionary<BeamInput, int>();
             int numberOfBeamElements = 0;
             foreach (BeamInput beam in beams)
             {
@@ -377,33 +375,33 @@ namespace FELibrary
                 // Requires at least one inner vertex, since Last() below throws on an empty list.
                 for (int i = 0; i < edge.SegmentInnerVertices.Count; i++)
                 {
-                    currentTriangleID++;
+                    currentElementID++;
 
                     if (i == 0)
                     {
-                        sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentTriangleID, oldNewIdEnlargedIdMap[edge.StartNode.TriVertex.ID + 1], oldNewIdEnlargedIdMap[edge.SegmentInnerVertices[i].ID + 1], beamAbsindungsknotenMap[edge], matID, crossID));
+                        sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentElementID, oldNewIdEnlargedIdMap[edge.StartNode.TriVertex.ID + 1], oldNewIdEnlargedIdMap[edge.SegmentInnerVertices[i].ID + 1], beamRefNodeMap[edge], matID, crossID));
                     }
                     else
                     {
                         Vertex prv = beam.Edge.SegmentInnerVertices[i - 1];
                         Vertex cur = beam.Edge.SegmentInnerVertices[i];
-                        sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentTriangleID, oldNewIdEnlargedIdMap[prv.ID + 1], oldNewIdEnlargedIdMap[cur.ID + 1], beamAbsindungsknotenMap[edge], matID, crossID));
+                        sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentElementID, oldNewIdEnlargedIdMap[prv.ID + 1], oldNewIdEnlargedIdMap[cur.ID + 1], beamRefNodeMap[edge], matID, crossID));
                     }
 
-                    bm.BeamElementIds.Add(currentTriangleID);
+                    bm.BeamElementIds.Add(currentElementID);
                 }
 
-                materialIDs.Add(beam, matID);
-                crossSectionIDs.Add(beam, crossID);
+                beamMaterialIDs.Add(beam, matID);
+                beamCrossSectionIDs.Add(beam, crossID);
 
-                currentTriangleID++;
-                sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentTriangleID, oldNewIdEnlargedIdMap[edge.SegmentInnerVertices.Last().ID + 1], oldNewIdEnlargedIdMap[edge.EndNode.TriVertex.ID + 1], beamAbsindungsknotenMap[edge], matID, crossID));
-                bm.BeamElementIds.Add(currentTriangleID);
+                currentElementID++;
+                sb.AppendLine(String.Format("Beam3d {0} nodes 2 {1} {2} refnode {3} mat {4} crossSect {5}", currentElementID, oldNewIdEnlargedIdMap[edge.SegmentInnerVertices.Last().ID + 1], oldNewIdEnlargedIdMap[edge.EndNode.TriVertex.ID + 1], beamRefNodeMap[edge], matID, crossID));
+                bm.BeamElementIds.Add(currentElementID);
 
                 BeamMapper.BeamMap.Add(bm);
             }
 
-            foreach (var item in crossSectionIDs)
+            foreach (var item in beamCrossSectionIDs)
             {
                 var beam = item.Key;
                 var crossID = item.Value;
@@ -435,7 +433,7 @@ namespace FELibrary
                 }
             }
 
-            foreach (var item in materialIDs)
+            foreach (var item in beamMaterialIDs)
             {
                 var beam = item.Key;
                 var matID = item.Value;
@@ -470,12 +468,12 @@ namespace FELibrary
             {
                 numberOfElements *= 2;
             }
-            numberOfElements += connectedNodeSpringIndex;
+            numberOfElements += springElementCount;
             numberOfElements += numberOfBeamElements;
 
             int numberOfNodes = mesh.Vertices.Count + supportVerticesToAdd.Count + subsoilStructureOrBeamVerticesToAdd.Count + beams.Count;
-            int numberOfCrosses = plateCrossSections.Count + crossSectionIDs.Count;
-            int numberOfMaterialIds = materialIds.Count + materialIDs.Count;
+            int numberOfCrosses = plateCrossSections.Count + beamCrossSectionIDs.Count;
+            int numberOfMaterialIds = materialIds.Count + beamMaterialIDs.Count;
 
             String problemsizeStr = $"ndofman {numberOfNodes} nelem {numberOfElements} ncrosssect {numberOfCrosses} nmat {numberOfMaterialIds} nbc {conditionIDCounter} nic 0 nltf 1\r\n"; //Wie viele Knoten, Dreiecke, Cross-Section, Materials, Quell-Einstellungen
 

@@ -127,7 +127,6 @@ namespace FELibrary
                     {
                         // Beams only mark the vertices; the flag is set on both end nodes and
                         // every inner vertex of the edge.
-                        BeamModel beam = edge.BeamOrSpring as BeamModel;
                         edge.StartNode.TriVertex.HasBeam = true;
                         edge.EndNode.TriVertex.HasBeam = true;
                         foreach (TriangleNet.Geometry.Vertex v in edge.SegmentInnerVertices)
@@ -234,16 +233,16 @@ namespace FELibrary
 
                     //Knotenwerte berechnen
                     //1. Segmente bestimmen
-                    int lSegmentCount = line.Edge.SegmentInnerVertices.Count + 2;
+                    int lVertexCount = line.Edge.SegmentInnerVertices.Count + 2;
                     //2. Last auf jeden Knoten aufteilen
-                    double force_per_vertex = lLinearForceDW / (lSegmentCount - 1);
+                    double force_per_vertex = lLinearForceDW / (lVertexCount - 1);
                     // Example: a total of 12 kN on an edge with 2 inner vertices gives 3 segments
                     // of 4 kN; each inner vertex gets 4 kN and each end node 2 kN, summing to 12
                     // kN.
                     double force_per_node = force_per_vertex / 2;
-                    double moment_x_per_vertex = lLinearForceRu / (lSegmentCount - 1);
+                    double moment_x_per_vertex = lLinearForceRu / (lVertexCount - 1);
                     double moment_x_per_node = moment_x_per_vertex / 2;
-                    double moment_y_per_vertex = lLinearForceRv / (lSegmentCount - 1);
+                    double moment_y_per_vertex = lLinearForceRv / (lVertexCount - 1);
                     double moment_y_per_node = moment_y_per_vertex / 2;
                     //3. Stratifizieren
                     line.Edge.StartNode.TriVertex.LastDw += force_per_node;
@@ -266,12 +265,12 @@ namespace FELibrary
         {
             // Surface loads are collected on their surface first, unscaled, and scaled per element
             // below.
-            foreach (Flächenlast surface in lastfall.BodyLoads)
+            foreach (Flächenlast surfaceLoad in lastfall.BodyLoads)
             {  //Im Festlegen der Last für die Fläche.
                //Hinweis: Die Geometrien sind zu diesem Zeitpunkt schon fertig angelegt.
-                if (surface.Surface != null)
+                if (surfaceLoad.Surface != null)
                 {
-                    surface.Surface.SurfaceLoad.Dw += surface.Dw;
+                    surfaceLoad.Surface.SurfaceLoad.Dw += surfaceLoad.Dw;
                 }
             }
 
@@ -317,13 +316,13 @@ namespace FELibrary
             }
 
             //Flächenlasten anschließend zurücksetze
-            foreach (Flächenlast surface in lastfall.BodyLoads)
+            foreach (Flächenlast surfaceLoad in lastfall.BodyLoads)
             {
-                if (surface.Surface != null)
+                if (surfaceLoad.Surface != null)
                 {
                     // Reset so that the next load case in a combination does not add this case's
                     // surface loads again.
-                    surface.Surface.SurfaceLoad.Dw = 0;
+                    surfaceLoad.Surface.SurfaceLoad.Dw = 0;
                 }
             }
 
