@@ -15,7 +15,7 @@ namespace ImageLibrary
     {
         private double legendFieldWidthInCm = 1;
         private double distanceBetweenLegendFieldsInCm = 0.1;
-        private int numberOfLengendFields = 8;
+        private int numberOfLegendFields = 8;
 
         /// <summary>
         /// Looks up the result for a load combination or a single load case; an unknown key or any
@@ -64,25 +64,25 @@ namespace ImageLibrary
         /// </summary>
         internal byte[] CreateLegend(double minValue, double maxValue)
         {
-            double legendHeightInCm = (numberOfLengendFields * legendFieldWidthInCm) + ((numberOfLengendFields - 1) * distanceBetweenLegendFieldsInCm);
-            double legendWidthInCm = legendFieldWidthInCm;
+            double legendWidthInCm = (numberOfLegendFields * legendFieldWidthInCm) + ((numberOfLegendFields - 1) * distanceBetweenLegendFieldsInCm);
+            double legendHeightInCm = legendFieldWidthInCm;
 
-            int canvasWidth = (int)(legendHeightInCm * ImageGeometryHelper.oneCmInInches * ImageGeometryHelper.dpi);
+            int canvasWidth = (int)(legendWidthInCm * ImageGeometryHelper.oneCmInInches * ImageGeometryHelper.dpi);
             int canvasHeight = (int)(legendFieldWidthInCm * ImageGeometryHelper.oneCmInInches * ImageGeometryHelper.dpi);
             int singleFieldWidthPx = (int)(legendFieldWidthInCm * ImageGeometryHelper.oneCmInInches * ImageGeometryHelper.dpi);
             int distanceBetweenFields = (int)(distanceBetweenLegendFieldsInCm * ImageGeometryHelper.oneCmInInches * ImageGeometryHelper.dpi);
 
             // Field i shows colour i/7 and value min + i*(max-min)/7, so the first field is the
             // minimum and the last is the maximum.
-            double relativeValueIncrement = 1.0 / (numberOfLengendFields - 1);
-            double actualValueIncrement = (maxValue - minValue) / (numberOfLengendFields - 1);
+            double relativeValueIncrement = 1.0 / (numberOfLegendFields - 1);
+            double actualValueIncrement = (maxValue - minValue) / (numberOfLegendFields - 1);
 
             using (var backMap = new Bitmap(canvasWidth, canvasHeight))
             {
                 using (Graphics g = Graphics.FromImage(backMap))
                 {
                     g.Clear(Color.White);
-                    for (int i = 0; i < numberOfLengendFields; i++)
+                    for (int i = 0; i < numberOfLegendFields; i++)
                     {
                         var heatCol = ImageHelper.GetHeatmapRgb(i * relativeValueIncrement); // get value as rgb colour
                         var xPos = i * (singleFieldWidthPx + distanceBetweenFields);
@@ -93,7 +93,7 @@ namespace ImageLibrary
                             g.FillRectangle(brush, region);
                         }
 
-                        var labelText = minValue + (i * actualValueIncrement);
+                        var labelValue = minValue + (i * actualValueIncrement);
 
                         //Create Labels
                         using var labelFont = new Font(FontFamily.GenericSansSerif, 22);
@@ -110,16 +110,14 @@ namespace ImageLibrary
                         }
 
                         // Labels are rounded to at most two decimals and centred in their field.
-                        g.DrawString(labelText.ToString("0.##"), labelFont, textBrush, region, stringFormat);
+                        g.DrawString(labelValue.ToString("0.##"), labelFont, textBrush, region, stringFormat);
                     }
                 }
 
                 using (MemoryStream memory = new MemoryStream())
                 {
                     backMap.Save(memory, ImageFormat.Png);
-                    var legendBytes = memory.ToArray();
-                    
-                    return legendBytes;
+                    return memory.ToArray();
                 }
             }
 

@@ -118,9 +118,9 @@ namespace ImageLibrary
                             byte[] rgb = ImageHelper.GetHeatmapRgb(t.RelativeValue);
                             // Opaque fill for the plain heatmap. In Both mode an alpha of 150
                             // keeps the vector labels and system lines readable over the colours.
-                            byte transparecy = (byte)(visualizationType == ResultVisualizationType.Heatmap ? 255 : 150);
+                            byte alpha = (byte)(visualizationType == ResultVisualizationType.Heatmap ? 255 : 150);
 
-                            using (var brush = new SolidBrush(Color.FromArgb(transparecy, rgb[0], rgb[1], rgb[2])))
+                            using (var brush = new SolidBrush(Color.FromArgb(alpha, rgb[0], rgb[1], rgb[2])))
                             {
                                 // The outline is drawn in the fill colour so that neighbouring
                                 // triangles do not leave hairline gaps after anti-aliasing.
@@ -175,25 +175,25 @@ namespace ImageLibrary
         /// <summary>
         /// Erzeugt ein Lastbild von dem angegebenen Lastfall oder der Lastfallkombination.
         /// </summary>
-        /// <param name="mSelectedLastfallLFK"></param>
+        /// <param name="selectedLastfallLfk"></param>
         /// <param name="userDefinedImageRegion"></param>
         /// <returns></returns>
-        public byte[] CreateSupportImage(object mSelectedLastfallLFK, Rect userDefinedImageRegion, AxisType axis, SupportImageValueDisplayType supportImageType)
+        public byte[] CreateSupportImage(object selectedLastfallLfk, Rect userDefinedImageRegion, AxisType axis, SupportImageValueDisplayType supportImageType)
         {
             // Any argument that is neither type passes through unchecked to CDUtil.
-            if (mSelectedLastfallLFK is Lastfall)
+            if (selectedLastfallLfk is Lastfall)
             {
-                if (!DataManager.Instance.Output.LastfallErgebnisse.ContainsKey((Lastfall)mSelectedLastfallLFK))
+                if (!DataManager.Instance.Output.LastfallErgebnisse.ContainsKey((Lastfall)selectedLastfallLfk))
                     return new byte[1];
             }
-            else if (mSelectedLastfallLFK is LastfallKombination)
+            else if (selectedLastfallLfk is LastfallKombination)
             {
-                if (!DataManager.Instance.Output.LFKErgebnisse.ContainsKey((LastfallKombination)mSelectedLastfallLFK))
+                if (!DataManager.Instance.Output.LFKErgebnisse.ContainsKey((LastfallKombination)selectedLastfallLfk))
                     return new byte[1];
             }
 
-            Dictionary<EdgeModel, List<double>> verformungenPerEdge = CDUtil.GetAllEdgeReactions(mSelectedLastfallLFK, axis);
-            Dictionary<NodeModel, double> verformungenPerNode = CDUtil.GetAllNodeReactions(mSelectedLastfallLFK, axis);
+            Dictionary<EdgeModel, List<double>> reaktionenPerEdge = CDUtil.GetAllEdgeReactions(selectedLastfallLfk, axis);
+            Dictionary<NodeModel, double> reaktionenPerNode = CDUtil.GetAllNodeReactions(selectedLastfallLfk, axis);
 
             ImageSize imageSize = new ImageSize();
             imageSize.CalculateImageSize(userDefinedImageRegion, false);
@@ -213,19 +213,19 @@ namespace ImageLibrary
 
                 if (supportImageType == SupportImageValueDisplayType.OnlyAverageValues)
                 {
-                    DrawAverageSupportImage(gfx, imageSize, verformungenPerEdge);
+                    DrawAverageSupportImage(gfx, imageSize, reaktionenPerEdge);
                 }
                 else if (supportImageType == SupportImageValueDisplayType.FromTipToTip)
                 {
-                    DrawFullSupportImage(gfx, imageSize, verformungenPerEdge, false);
+                    DrawFullSupportImage(gfx, imageSize, reaktionenPerEdge, false);
                 }
                 else if (supportImageType == SupportImageValueDisplayType.MinMaxValues)
                 {
-                    DrawFullSupportImage(gfx, imageSize, verformungenPerEdge, true);
+                    DrawFullSupportImage(gfx, imageSize, reaktionenPerEdge, true);
                 }
 
                 // draw Values
-                DrawNodeValues(gfx, imageSize, verformungenPerNode);
+                DrawNodeValues(gfx, imageSize, reaktionenPerNode);
 
                 Rect imageCroppingRect = imageSize.ImageCroppingRegionInPixels;
                 using (Bitmap croppedBmp = ImageGeometryHelper.cropAtRectangle(bmp, imageCroppingRect))
@@ -242,14 +242,14 @@ namespace ImageLibrary
         /// </summary>
         /// <param name="g"></param>
         /// <param name="imageSize"></param>
-        /// <param name="verformungenPerNode"></param>
-        private void DrawNodeValues(Graphics g, ImageSize imageSize, Dictionary<NodeModel, double> verformungenPerNode)
+        /// <param name="reaktionenPerNode"></param>
+        private void DrawNodeValues(Graphics g, ImageSize imageSize, Dictionary<NodeModel, double> reaktionenPerNode)
         {
-            foreach (NodeModel node in verformungenPerNode.Keys)
+            foreach (NodeModel node in reaktionenPerNode.Keys)
             {
                 // Values are rounded to two places, so small negatives such as -0.004 become 0 and
                 // print in black.
-                double value = Math.Round(verformungenPerNode[node], 2);
+                double value = Math.Round(reaktionenPerNode[node], 2);
 
                 // positionierung 
                 string textStr = value + "";
@@ -269,10 +269,10 @@ namespace ImageLibrary
             }
         }
 
-        private void DrawFullSupportImage(Graphics g, ImageSize imageSize, Dictionary<EdgeModel, List<double>> verformungenPerEdge, bool showOnlyMinMax)
+        private void DrawFullSupportImage(Graphics g, ImageSize imageSize, Dictionary<EdgeModel, List<double>> reaktionenPerEdge, bool showOnlyMinMax)
         {
-            Tuple<double, double> MinMax = GetGlobalMinMax(verformungenPerEdge);
-            double maxValue = Math.Max(Math.Abs(MinMax.Item1), Math.Abs(MinMax.Item2));  // absolute value
+            Tuple<double, double> minMax = GetGlobalMinMax(reaktionenPerEdge);
+            double maxValue = Math.Max(Math.Abs(minMax.Item1), Math.Abs(minMax.Item2));  // absolute value
             // The arrow scale is shared by all edges, so the largest absolute value over the whole
             // model is drawn a quarter of a model unit long. Example: ScaleFactor 200 and maxValue
             // 8 give 200 / 8 / 4 = 6.25 pixels per unit, so a value of 8 becomes 50 pixels.
@@ -284,21 +284,21 @@ namespace ImageLibrary
             float lastXValue = 0;
             float lastYValue = 0;
 
-            foreach (EdgeModel edge in verformungenPerEdge.Keys)
+            foreach (EdgeModel edge in reaktionenPerEdge.Keys)
             {
-                List<double> verformungen = verformungenPerEdge[edge];
-                double minValue = verformungen.Min();
-                double maxEdgeValue = verformungen.Max();
-                Tuple<double, double, double, double> originAndRightAngledVectro = GetOriginAndRightAngleVector(edge);
-                double Ox = originAndRightAngledVectro.Item1;
-                double Oy = originAndRightAngledVectro.Item2;
-                double Rx = originAndRightAngledVectro.Item3;
-                double Ry = originAndRightAngledVectro.Item4;
+                List<double> reaktionen = reaktionenPerEdge[edge];
+                double minValue = reaktionen.Min();
+                double maxEdgeValue = reaktionen.Max();
+                Tuple<double, double, double, double> originAndRightAngledVector = GetOriginAndRightAngleVector(edge);
+                double Ox = originAndRightAngledVector.Item1;
+                double Oy = originAndRightAngledVector.Item2;
+                double Rx = originAndRightAngledVector.Item3;
+                double Ry = originAndRightAngledVector.Item4;
                 // Pixel distance between neighbouring values along the edge. The values are taken
                 // to be evenly spaced from start node to end node: an edge of length 3 with 4
                 // values and ScaleFactor 100 gives a step of 3 / 3 * 100 = 100 pixels. A list with
                 // a single value divides by zero.
-                double step = edge.Length / (verformungen.Count - 1) * imageSize.ScaleFactor;
+                double step = edge.Length / (reaktionen.Count - 1) * imageSize.ScaleFactor;
                 Point lastPoint = new Point();
 
                 int indexInCurrentEdge = 0;
@@ -314,7 +314,7 @@ namespace ImageLibrary
 
 
 
-                foreach (double verformung in verformungen)
+                foreach (double reaktion in reaktionen)
                 {
                     // startfall
                     if (indexInCurrentEdge == 0)
@@ -323,8 +323,8 @@ namespace ImageLibrary
                         lastPoint = new Point(edge.StartNode.X * imageSize.ScaleFactor - imageSize.XOffsetInPixels, edge.StartNode.Y * imageSize.ScaleFactor - imageSize.YOffsetInPixels);
 
                         // point = startnode + value
-                        lastPoint.X = lastPoint.X + verformung * Rx * scaleLoadArrows;
-                        lastPoint.Y = lastPoint.Y + verformung * Ry * scaleLoadArrows;
+                        lastPoint.X = lastPoint.X + reaktion * Rx * scaleLoadArrows;
+                        lastPoint.Y = lastPoint.Y + reaktion * Ry * scaleLoadArrows;
 
                         // startnode -> point einzeichnen
                         float OriginPointX = (float)(edge.StartNode.X * imageSize.ScaleFactor - imageSize.XOffsetInPixels);
@@ -332,32 +332,32 @@ namespace ImageLibrary
                         g.DrawLine(p, OriginPointX, OriginPointY, (float)lastPoint.X, (float)lastPoint.Y);
 
                         // draw Label
-                        string textStr = Math.Round(verformung, 2) + "";
+                        string textStr = Math.Round(reaktion, 2) + "";
                         SizeF textSize = g.MeasureString(textStr, textFont);
                         // The label is pushed one more scaled unit out along the normal. Height is
                         // used for both axes.
                         float textOriginX = (float)(lastPoint.X + Rx * scaleLoadArrows - textSize.Height / 2);
                         float textOriginY = (float)(lastPoint.Y + Ry * scaleLoadArrows - textSize.Height / 2);
-                        g.DrawString(Math.Round(verformung, 2) + "", textFont, verformung < 0 ? Brushes.Red : Brushes.Black, textOriginX, textOriginY);
+                        g.DrawString(Math.Round(reaktion, 2) + "", textFont, reaktion < 0 ? Brushes.Red : Brushes.Black, textOriginX, textOriginY);
 
                         indexInCurrentEdge++;
                     }
                     else
                     {
                         // steps
-                        lastXValue = (float)(edge.StartNode.X * imageSize.ScaleFactor - imageSize.XOffsetInPixels + indexInCurrentEdge * step * Ox + verformung * Rx * scaleLoadArrows);
-                        lastYValue = (float)(edge.StartNode.Y * imageSize.ScaleFactor - imageSize.YOffsetInPixels + indexInCurrentEdge * step * Oy + verformung * Ry * scaleLoadArrows);
+                        lastXValue = (float)(edge.StartNode.X * imageSize.ScaleFactor - imageSize.XOffsetInPixels + indexInCurrentEdge * step * Ox + reaktion * Rx * scaleLoadArrows);
+                        lastYValue = (float)(edge.StartNode.Y * imageSize.ScaleFactor - imageSize.YOffsetInPixels + indexInCurrentEdge * step * Oy + reaktion * Ry * scaleLoadArrows);
                         g.DrawLine(p, (float)lastPoint.X, (float)lastPoint.Y, lastXValue, lastYValue);
 
                         // only draw Values for Mins and Maxes
-                        if (!showOnlyMinMax || verformung == maxEdgeValue || verformung == minValue || indexInCurrentEdge == verformungen.Count - 1)
+                        if (!showOnlyMinMax || reaktion == maxEdgeValue || reaktion == minValue || indexInCurrentEdge == reaktionen.Count - 1)
                         {
-                            string textStr = Math.Round(verformung, 2) + "";
+                            string textStr = Math.Round(reaktion, 2) + "";
                             SizeF textSize = g.MeasureString(textStr, textFont);
 
                             float textOriginX = (float)(lastXValue + Rx * scaleLoadArrows - textSize.Height / 2);
                             float textOriginY = (float)(lastYValue + Ry * scaleLoadArrows - textSize.Height / 2);
-                            g.DrawString(Math.Round(verformung, 2) + "", textFont, verformung < 0 ? Brushes.Red : Brushes.Black, textOriginX, textOriginY);
+                            g.DrawString(Math.Round(reaktion, 2) + "", textFont, reaktion < 0 ? Brushes.Red : Brushes.Black, textOriginX, textOriginY);
                         }
 
 
@@ -375,12 +375,12 @@ namespace ImageLibrary
             }
         }
 
-        private void DrawAverageSupportImage(Graphics g, ImageSize imageSize, Dictionary<EdgeModel, List<double>> verformungenPerEdge)
+        private void DrawAverageSupportImage(Graphics g, ImageSize imageSize, Dictionary<EdgeModel, List<double>> reaktionenPerEdge)
         {
             Dictionary<EdgeModel, double> averageValuesPerEdge = new Dictionary<EdgeModel, double>();
-            foreach (EdgeModel edge in verformungenPerEdge.Keys)
+            foreach (EdgeModel edge in reaktionenPerEdge.Keys)
             {
-                averageValuesPerEdge.Add(edge, verformungenPerEdge[edge].Average());
+                averageValuesPerEdge.Add(edge, reaktionenPerEdge[edge].Average());
             }
 
             // draw image
@@ -432,12 +432,12 @@ namespace ImageLibrary
             }
         }
 
-        private Tuple<double, double> GetGlobalMinMax(Dictionary<EdgeModel, List<double>> VerformungenPerEdge)
+        private Tuple<double, double> GetGlobalMinMax(Dictionary<EdgeModel, List<double>> reaktionenPerEdge)
         {
             // global min to max
             double maxValue = double.MinValue;
             double minValue = double.MaxValue;
-            foreach (List<double> edgeValues in VerformungenPerEdge.Values)
+            foreach (List<double> edgeValues in reaktionenPerEdge.Values)
             {
                 maxValue = Math.Max(maxValue, edgeValues.Max());
                 minValue = Math.Min(minValue, edgeValues.Min());
@@ -690,18 +690,18 @@ namespace ImageLibrary
             // Grid points start half a spacing inside the top-left corner and are added row by row
             // while they stay left of Right and above Bottom. A spacing of zero or below never
             // ends the loop.
-            double newPointCountX = imageRegion.Left + gridDistance / 2;
-            double newPointCountY = imageRegion.Top + gridDistance / 2;
+            double gridPointX = imageRegion.Left + gridDistance / 2;
+            double gridPointY = imageRegion.Top + gridDistance / 2;
 
-            while (newPointCountY < imageRegion.Bottom)
+            while (gridPointY < imageRegion.Bottom)
             {
-                while (newPointCountX < imageRegion.Right)
+                while (gridPointX < imageRegion.Right)
                 {
-                    vectorGridPoints.Add(new Point(newPointCountX, newPointCountY));
-                    newPointCountX += gridDistance;
+                    vectorGridPoints.Add(new Point(gridPointX, gridPointY));
+                    gridPointX += gridDistance;
                 }
-                newPointCountX = imageRegion.Left + gridDistance / 2;
-                newPointCountY += gridDistance;
+                gridPointX = imageRegion.Left + gridDistance / 2;
+                gridPointY += gridDistance;
             }
 
         }
@@ -876,8 +876,8 @@ namespace ImageLibrary
             {
                 // This is the same Pen object as edgePen, not a copy. Resetting DashPattern to
                 // solid for each edge stops a pattern from the previous edge carrying over.
-                Pen ueberschriebenes_nodePen = edgePen;
-                ueberschriebenes_nodePen.DashPattern = new float[] { 1.0F };
+                Pen ueberschriebenes_edgePen = edgePen;
+                ueberschriebenes_edgePen.DashPattern = new float[] { 1.0F };
 
                 PointF p1 = new PointF((float)(k.StartNode.X * scaleFactor - xOffset), (float)(k.StartNode.Y * scaleFactor - yOffset));
                 PointF p2 = new PointF((float)(k.EndNode.X * scaleFactor - xOffset), (float)(k.EndNode.Y * scaleFactor - yOffset));
@@ -886,11 +886,11 @@ namespace ImageLibrary
                 if (bearingVisualization == BearingVisualizationType.BearingLoadPattern)
                 {
                     if (k.HasBearing)
-                        ueberschriebenes_nodePen.DashPattern = new float[] { 4.0F, 2.0F };
+                        ueberschriebenes_edgePen.DashPattern = new float[] { 4.0F, 2.0F };
                     else if (k.HasBeamOrSpring)
-                        ueberschriebenes_nodePen.DashPattern = new float[] { 1.0F, 1.0F };
+                        ueberschriebenes_edgePen.DashPattern = new float[] { 1.0F, 1.0F };
                     else
-                        ueberschriebenes_nodePen.DashPattern = new float[] { 1.0F };
+                        ueberschriebenes_edgePen.DashPattern = new float[] { 1.0F };
 
                 }
                 else if (bearingVisualization == BearingVisualizationType.Supports)
@@ -899,7 +899,7 @@ namespace ImageLibrary
                         addEdgeBearingSymbol(g, k, imageSize);
                 }
 
-                g.DrawLine(ueberschriebenes_nodePen, p1, p2);
+                g.DrawLine(ueberschriebenes_edgePen, p1, p2);
 
 
                 // zeichne kantenid
@@ -911,14 +911,14 @@ namespace ImageLibrary
                 // nur wenn diese kante in liste ist
                 if (edgesWithLoads.Contains(k))
                 {
-                    PointF ArrowTipPoint = new PointF(textpoint.X, textpoint.Y);
+                    PointF loadBarStart = new PointF(textpoint.X, textpoint.Y);
                     // An edge load is shown as an 80-pixel horizontal bar from the edge ID point,
                     // with two downward arrows hanging from it at 20 and 60 pixels.
-                    PointF ArrowEndPoint = new PointF(textpoint.X + 80, textpoint.Y);
-                    g.DrawLine(loadPen, ArrowTipPoint, ArrowEndPoint);
+                    PointF loadBarEnd = new PointF(textpoint.X + 80, textpoint.Y);
+                    g.DrawLine(loadPen, loadBarStart, loadBarEnd);
 
-                    DrawLoadArrow(g, new PointF(ArrowTipPoint.X + 20, ArrowTipPoint.Y), loadPen);
-                    DrawLoadArrow(g, new PointF(ArrowTipPoint.X + 60, ArrowTipPoint.Y), loadPen);
+                    DrawLoadArrow(g, new PointF(loadBarStart.X + 20, loadBarStart.Y), loadPen);
+                    DrawLoadArrow(g, new PointF(loadBarStart.X + 60, loadBarStart.Y), loadPen);
                 }
             }
 
