@@ -89,10 +89,10 @@ namespace Pollux.UserControls
                 //Empty Spring als erstes ein
                 this.NodeSpringCollection.Add(SpringModel.EmptySpring);
 
-                CollectionContainer nspringc = new CollectionContainer();
-                nspringc.Collection = DataManager.Instance.Input.NodeSprings;
+                CollectionContainer nodeSpringContainer = new CollectionContainer();
+                nodeSpringContainer.Collection = DataManager.Instance.Input.NodeSprings;
 
-                this.NodeSpringCollection.Add(nspringc);
+                this.NodeSpringCollection.Add(nodeSpringContainer);
 
                 
 
@@ -101,17 +101,17 @@ namespace Pollux.UserControls
                 //Empty Spring/Beam als erstes ein
                 this.EdgeSpringCollection.Add(BeamOrSpring.EmptyModel);
 
-                CollectionContainer espringc = new CollectionContainer();
-                espringc.Collection = DataManager.Instance.Input.EdgeSprings;
+                CollectionContainer edgeSpringContainer = new CollectionContainer();
+                edgeSpringContainer.Collection = DataManager.Instance.Input.EdgeSprings;
                 
-                this.EdgeSpringCollection.Add(espringc);
+                this.EdgeSpringCollection.Add(edgeSpringContainer);
 
                 // Edges choose from edge springs and beams in one list, and both follow the empty
                 // entry.
-                CollectionContainer beamc = new CollectionContainer();
-                beamc.Collection = DataManager.Instance.Input.Beams;
+                CollectionContainer beamContainer = new CollectionContainer();
+                beamContainer.Collection = DataManager.Instance.Input.Beams;
 
-                this.EdgeSpringCollection.Add(beamc);
+                this.EdgeSpringCollection.Add(beamContainer);
             }
         }
 
@@ -268,15 +268,15 @@ namespace Pollux.UserControls
             SpringModel equalSpring = null;
             bool equalSpringsInSelected = true;
 
-            foreach (NodeModel em in selectedNodes)
+            foreach (NodeModel node in selectedNodes)
             {
                 if (equalSpring == null)
                 {
-                    equalSpring = em.Spring;
+                    equalSpring = node.Spring;
                 }
                 else
                 {
-                    if (em.Spring != equalSpring)
+                    if (node.Spring != equalSpring)
                     {
                         equalSpringsInSelected = false;
                         break;
@@ -298,15 +298,15 @@ namespace Pollux.UserControls
             if(this.radioNodes.IsChecked == true)
             {
                 // A mixed (null) checkbox state leaves each element's own value as it is.
-                foreach (NodeModel em in SelectionHandler.SelectionHandler.SelectedObjects.Where(n => n is NodeModel))
+                foreach (NodeModel node in SelectionHandler.SelectionHandler.SelectedObjects.Where(n => n is NodeModel))
                 {
-                    em.CurrentLager.Dw = this.chkDw.IsChecked ?? em.CurrentLager.Dw;
-                    em.CurrentLager.Ru = this.chkRu.IsChecked ?? em.CurrentLager.Ru;
-                    em.CurrentLager.Rv = this.chkRv.IsChecked ?? em.CurrentLager.Rv;
+                    node.CurrentLager.Dw = this.chkDw.IsChecked ?? node.CurrentLager.Dw;
+                    node.CurrentLager.Ru = this.chkRu.IsChecked ?? node.CurrentLager.Ru;
+                    node.CurrentLager.Rv = this.chkRv.IsChecked ?? node.CurrentLager.Rv;
 
                     // Every selected element gets the chosen spring, including the empty one,
                     // which removes any existing spring.
-                    em.Spring = (SpringModel)this.comboNodeSpring.SelectedItem;
+                    node.Spring = (SpringModel)this.comboNodeSpring.SelectedItem;
                 }
             }
             else

@@ -281,10 +281,10 @@ namespace Pollux.UserControls.ResultVisuals
         /// </summary>
         void CreateSystemBackground()
         {
-            var D = CentralDataManager.DataManager.Instance;
+            var dataManager = CentralDataManager.DataManager.Instance;
 
             // adding nodes
-            foreach (NodeModel user_n in D.Input.UserNodes)
+            foreach (NodeModel userNode in dataManager.Input.UserNodes)
             {
                 Ellipse node = new Ellipse();
                 node.Width = 6;
@@ -296,19 +296,19 @@ namespace Pollux.UserControls.ResultVisuals
                 ResultZoomControl.ZCanvas.Children.Add(node);
 
                 // The ellipse is 6 wide, so moving it left and up by 3 centres it on the node.
-                Canvas.SetLeft(node, (user_n.X * VManager.ScaleFactor) - 3);
-                Canvas.SetTop(node, (user_n.Y * VManager.ScaleFactor) - 3);
+                Canvas.SetLeft(node, (userNode.X * VManager.ScaleFactor) - 3);
+                Canvas.SetTop(node, (userNode.Y * VManager.ScaleFactor) - 3);
                 node.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
             }
 
             //adding lines
-            foreach (EdgeModel edge_n in D.Input.UserEdges)
+            foreach (EdgeModel edge in dataManager.Input.UserEdges)
             {
                 Line line = new Line();
-                line.X1 = edge_n.StartNode.X * VManager.ScaleFactor;
-                line.Y1 = edge_n.StartNode.Y * VManager.ScaleFactor;
-                line.X2 = edge_n.EndNode.X * VManager.ScaleFactor;
-                line.Y2 = edge_n.EndNode.Y * VManager.ScaleFactor;
+                line.X1 = edge.StartNode.X * VManager.ScaleFactor;
+                line.Y1 = edge.StartNode.Y * VManager.ScaleFactor;
+                line.X2 = edge.EndNode.X * VManager.ScaleFactor;
+                line.Y2 = edge.EndNode.Y * VManager.ScaleFactor;
                 line.Stroke = Brushes.DodgerBlue;
                 line.StrokeThickness = 1;
                 line.Opacity = 1;
@@ -317,47 +317,47 @@ namespace Pollux.UserControls.ResultVisuals
                 ResultZoomControl.ZCanvas.Children.Add(line);
                 
                 // add bearing
-                if (edge_n.HasBearing || (edge_n.HasBeamOrSpring && DataManager.Instance.Input.LastfallKombinationen.Count > 0))
+                if (edge.HasBearing || (edge.HasBeamOrSpring && DataManager.Instance.Input.LastfallKombinationen.Count > 0))
                 {
-                    Line p = new Line();
-                    p.X1 = edge_n.StartNode.X * VManager.ScaleFactor;
-                    p.Y1 = edge_n.StartNode.Y * VManager.ScaleFactor;
-                    p.X2 = edge_n.EndNode.X * VManager.ScaleFactor;
-                    p.Y2 = edge_n.EndNode.Y * VManager.ScaleFactor;
+                    Line hitLine = new Line();
+                    hitLine.X1 = edge.StartNode.X * VManager.ScaleFactor;
+                    hitLine.Y1 = edge.StartNode.Y * VManager.ScaleFactor;
+                    hitLine.X2 = edge.EndNode.X * VManager.ScaleFactor;
+                    hitLine.Y2 = edge.EndNode.Y * VManager.ScaleFactor;
                     // The stroke is transparent but not null, so WPF still hit-tests it;
                     // StrokeThickness 4 sets the width of the clickable area.
-                    p.Stroke = Brushes.Transparent;
-                    p.StrokeThickness = 4;
-                    p.Cursor = System.Windows.Input.Cursors.Hand;
+                    hitLine.Stroke = Brushes.Transparent;
+                    hitLine.StrokeThickness = 4;
+                    hitLine.Cursor = System.Windows.Input.Cursors.Hand;
 
-                    if (edge_n.HasBearing)
-                        p.ToolTip = string.Format("Doppelklicken um Auflager für Linie {0} anzuzeigen", edge_n.ID);
-                    else if (edge_n.HasBeamOrSpring && edge_n.BeamOrSpring is BeamModel)
-                        p.ToolTip = string.Format("Doppelklicken um Balkenergebnisse für Linie {0} anzuzeigen", edge_n.ID);
-                    else if (edge_n.HasBeamOrSpring && edge_n.BeamOrSpring is SpringModel)
-                        p.ToolTip = string.Format("Doppelklicken um Feder-Ergebnisse für Linie {0} anzuzeigen", edge_n.ID);
+                    if (edge.HasBearing)
+                        hitLine.ToolTip = string.Format("Doppelklicken um Auflager für Linie {0} anzuzeigen", edge.ID);
+                    else if (edge.HasBeamOrSpring && edge.BeamOrSpring is BeamModel)
+                        hitLine.ToolTip = string.Format("Doppelklicken um Balkenergebnisse für Linie {0} anzuzeigen", edge.ID);
+                    else if (edge.HasBeamOrSpring && edge.BeamOrSpring is SpringModel)
+                        hitLine.ToolTip = string.Format("Doppelklicken um Feder-Ergebnisse für Linie {0} anzuzeigen", edge.ID);
 
-                    // weise p das jeweilige Element zu
-                    p.Tag = edge_n;
+                    // weise hitLine das jeweilige Element zu
+                    hitLine.Tag = edge;
 
-                    p.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
-                    ResultZoomControl.ZCanvas.Children.Add(p);
+                    hitLine.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
+                    ResultZoomControl.ZCanvas.Children.Add(hitLine);
 
-                    p.MouseDown += L_MouseDown;
+                    hitLine.MouseDown += EdgeHitLine_MouseDown;
                 }
             }
 
         }
 
-        void L_MouseDown(object sender, MouseButtonEventArgs e)
+        void EdgeHitLine_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ChangedButton == MouseButton.Left && e.ClickCount == 2 && sender is Line)
             {
-                Line l = sender as Line;
+                Line line = sender as Line;
 
-                if (l.Tag != null && l.Tag is EdgeModel)
+                if (line.Tag != null && line.Tag is EdgeModel)
                 {
-                    EdgeModel edge = (EdgeModel)l.Tag;
+                    EdgeModel edge = (EdgeModel)line.Tag;
 
                     // A line with a beam or spring opens the beam window even if it also has a
                     // support.
@@ -415,7 +415,7 @@ namespace Pollux.UserControls.ResultVisuals
                 Point point1 = new Point(tri.P1.X * ViewManager.Instance.ScaleFactor, tri.P1.Y * ViewManager.Instance.ScaleFactor);
                 Point point2 = new Point(tri.P2.X * ViewManager.Instance.ScaleFactor, tri.P2.Y * ViewManager.Instance.ScaleFactor);
 
-                ResultTriangle T = new ResultTriangle(point0, point1, point2);
+                ResultTriangle triangleVisual = new ResultTriangle(point0, point1, point2);
 
                 //führt nur aus wenn die Grid Size größer 0 ist, sonst ist der Vektortext immer sichtbar
                 if (gridSize > 0)
@@ -443,29 +443,27 @@ namespace Pollux.UserControls.ResultVisuals
                         oldP2M.Y = oldP2M.Y + 20;
                         YMin += 20;
                     }
-                    double XMin2 = XMin;
-                    double XMax2 = Math.Max(oldP0M.X, (Math.Max(oldP1M.X, oldP2M.X)));
-                    double YMin2 = YMin;
-                    double YMax2 = Math.Max(oldP0M.Y, (Math.Max(oldP1M.Y, oldP2M.Y)));
+                    double XMax = Math.Max(oldP0M.X, (Math.Max(oldP1M.X, oldP2M.X)));
+                    double YMax = Math.Max(oldP0M.Y, (Math.Max(oldP1M.Y, oldP2M.Y)));
 
                     // nur wenn eine Gitterlinie in X und in Y zwischen Min- und Max-Wert des Dreiecks liegt
-                    if (((int)(XMin2 / gridSize) < (int)(XMax2 / gridSize)) && ((int)(YMin2 / gridSize) < (int)(YMax2 / gridSize)))
+                    if (((int)(XMin / gridSize) < (int)(XMax / gridSize)) && ((int)(YMin / gridSize) < (int)(YMax / gridSize)))
                     {
                         // Find the xcoord, ycoord of lower left corner of grid box containing pt
-                        double ptxcoord = (int)(XMax2 / gridSize) * gridSize;
-                        double ptycoord = (int)(YMax2 / gridSize) * gridSize; //lower left corner
+                        double ptxcoord = (int)(XMax / gridSize) * gridSize;
+                        double ptycoord = (int)(YMax / gridSize) * gridSize; //lower left corner
                         if (HelperMethods.IsPointInTriangle(new Point(ptxcoord, ptycoord), oldP0M, oldP1M, oldP2M))
-                            T.IsVectorTextVisible = true;
+                            triangleVisual.IsVectorTextVisible = true;
                     }
                 }
                 else
-                    T.IsVectorTextVisible = true;
+                    triangleVisual.IsVectorTextVisible = true;
 
-                T.ElementResult = result;
+                triangleVisual.ElementResult = result;
 
                 // fügt Dreieck im Dictionary hinzu
-                IDResultvisualDict.Add(triangleID, T);
-                zoomcanvas.Children.Add(T);
+                IDResultvisualDict.Add(triangleID, triangleVisual);
+                zoomcanvas.Children.Add(triangleVisual);
             }
 
         }

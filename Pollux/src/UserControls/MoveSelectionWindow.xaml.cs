@@ -179,7 +179,7 @@ namespace Pollux.UserControls
                     // ToList takes a snapshot before the loop adds copies to lf.PointLoads.
                     // Enumerating the live collection while adding to it would throw, and the new
                     // copies must not be matched again.
-                    foreach (Punktlast pl in lf.PointLoads.Where(pl => (object)pl.Node == (object)originalNode).ToList())
+                    foreach (Punktlast pl in lf.PointLoads.Where(pl => pl.Node == originalNode).ToList())
                     {
                         Punktlast copyPL = new Punktlast();
                         copyPL.Node = copy;
@@ -219,7 +219,7 @@ namespace Pollux.UserControls
                 {
                     // The snapshot is needed for the same reason as for point loads: lf.EdgeLoads
                     // is added to inside this loop.
-                    foreach (Linienlast ll in lf.EdgeLoads.Where(el => (object)el.Edge == (object)originalEdge).ToList())
+                    foreach (Linienlast ll in lf.EdgeLoads.Where(el => el.Edge == originalEdge).ToList())
                     {
                         Linienlast copyLL = new Linienlast();
                         copyLL.Edge = copy;

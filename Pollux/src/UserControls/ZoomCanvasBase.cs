@@ -42,10 +42,10 @@ namespace Pollux.UserControls
 
         public ZoomCanvasBase()
         {
-            this.Initialized += MyZoomCanvas_Initialized;
+            this.Initialized += ZoomCanvasBase_Initialized;
         }
 
-        void MyZoomCanvas_Initialized(object sender, EventArgs e)
+        void ZoomCanvasBase_Initialized(object sender, EventArgs e)
         {
             this.RenderTransformOrigin = new Point(0.5, 0.5);
 

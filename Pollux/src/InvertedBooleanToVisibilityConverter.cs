@@ -13,21 +13,21 @@ namespace Pollux
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool flag = false;
-            bool boolResult = false;
+            bool boolValue = false;
+            bool isVisible = false;
             if (value is bool)
             {
-                flag = (bool)value;
+                boolValue = (bool)value;
             }
             else if (value is bool?)
             {
                 bool? nullable = (bool?)value;
-                flag = nullable.HasValue ? nullable.Value : false;
+                boolValue = nullable.HasValue ? nullable.Value : false;
             }
 
-            boolResult = !flag;
+            isVisible = !boolValue;
 
-            if (boolResult)
+            if (isVisible)
             {
                 return Visibility.Visible;
             }
@@ -41,7 +41,7 @@ namespace Pollux
         {
             // Returns false only for Visibility.Visible. Collapsed, Hidden and non-Visibility
             // input all give true.
-            return !(value is Visibility && (Visibility)((object)value) == Visibility.Visible);
+            return !(value is Visibility && (Visibility)value == Visibility.Visible);
         }
     }
 }

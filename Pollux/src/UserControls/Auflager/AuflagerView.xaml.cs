@@ -118,22 +118,22 @@ namespace Pollux.UserControls.Auflager
         /// Draws the reaction values along the edge together with a flat line at their weighted
         /// average.
         /// </summary>
-        private void GenerateLineGraph(Dictionary<int, double> Verformungen, double edgeLength)
+        private void GenerateLineGraph(Dictionary<int, double> reactions, double edgeLength)
         {
 
-            double[] y1 = new double[Verformungen.Count];
-            double[] y2 = new double[Verformungen.Count];
+            double[] averageValues = new double[reactions.Count];
+            double[] roundedValues = new double[reactions.Count];
 
-            string[] labels = new string[Verformungen.Count];
+            string[] labels = new string[reactions.Count];
 
-            double averagePoints = Math.Round(Verformungen.Values.Sum() / (Verformungen.Count - 1), 2);
+            double averagePoints = Math.Round(reactions.Values.Sum() / (reactions.Count - 1), 2);
 
             // durchschnitt mit wichtung (0,5* Randwert, 1* Wert Mittelwert)
             double averageWithWeight = 0;
             int cnt = 0;
-            foreach (double xp in Verformungen.Values)
+            foreach (double xp in reactions.Values)
             {
-                if (cnt == 0 || cnt == Verformungen.Count - 1)
+                if (cnt == 0 || cnt == reactions.Count - 1)
                 {
                     averageWithWeight += xp / 2;
                 }
@@ -145,26 +145,26 @@ namespace Pollux.UserControls.Auflager
             }
             // End values count half and the sum is divided by Count - 1, the mean over the edge;
             // for values 1, 2, 3 this gives (0.5 + 2 + 1.5) / 2 = 2.00.
-            averagePoints = Math.Round((averageWithWeight / (Verformungen.Count - 1)), 2);
+            averagePoints = Math.Round((averageWithWeight / (reactions.Count - 1)), 2);
 
             //Punkte auslesen
 
-            double[] positionen = Verformungen.Values.ToArray();
+            double[] values = reactions.Values.ToArray();
 
             //Index
             int i = 0;
 
             //Abstand;
-            double distance = edgeLength / (Verformungen.Count - 1);
+            double distance = edgeLength / (reactions.Count - 1);
             // Labels are evenly spaced along the edge; a 4 m edge with 5 values gives 0, 1, 2, 3
             // and 4 m.
             double dis = 0;
 
-            foreach (double pos in Verformungen.Values)
+            foreach (double pos in reactions.Values)
             {
                 // Every point gets the same average so that series draws as a horizontal line.
-                y1[i] = averagePoints;
-                y2[i] = Math.Round(positionen[i], 2);
+                averageValues[i] = averagePoints;
+                roundedValues[i] = Math.Round(values[i], 2);
 
                 labels[i] = (Math.Round(dis, 2)).ToString() + " m";
                 dis += distance;
@@ -174,7 +174,7 @@ namespace Pollux.UserControls.Auflager
 
             Func<ChartPoint, string> labelPoint = chartPoint => string.Format("{0} kN/m", chartPoint.Y);
 
-            SeriesCollection SeriesCollection = new SeriesCollection
+            SeriesCollection seriesCollection = new SeriesCollection
             {
                 new LineSeries
                 {
@@ -182,7 +182,7 @@ namespace Pollux.UserControls.Auflager
                     PointGeometry = DefaultGeometries.Diamond,
                     Title = "Wert",
                     Foreground = Brushes.DodgerBlue,
-                    Values = new ChartValues<double>(y2),
+                    Values = new ChartValues<double>(roundedValues),
                     PointForeground = Brushes.DodgerBlue,
                     PointGeometrySize = 10,
                     Fill = Brushes.Transparent,
@@ -195,7 +195,7 @@ namespace Pollux.UserControls.Auflager
                     LineSmoothness = 0,
                     Foreground = Brushes.Orange,
                     PointGeometry = DefaultGeometries.None,
-                    Values = new ChartValues<double>(y1),
+                    Values = new ChartValues<double>(averageValues),
                     Fill = Brushes.Transparent,
                     LabelPoint = labelPoint
                 },
@@ -203,7 +203,7 @@ namespace Pollux.UserControls.Auflager
 
             XAxis.Labels = labels;
 
-            MyLiveChart.Series = SeriesCollection;
+            MyLiveChart.Series = seriesCollection;
 
             // The axis title depends on the chosen axis type.
             UnitAxis.Title = SelectedAxis == AxisType.Verschiebung ? "[kN/m]" : "[kNm/m]";

@@ -119,7 +119,7 @@ namespace Pollux.UserControls.PrintDialog
                 }
 
                 PolluxDocWriter docWriter = new PolluxDocWriter();
-                string fn = saveFileDialog.FileName;
+                string fileName = saveFileDialog.FileName;
                 bool showDoc = this.cbShowDoc.IsChecked.Value;
 
 
@@ -142,7 +142,7 @@ namespace Pollux.UserControls.PrintDialog
                 }
                 // Filename and showDoc were copied into locals above so the lambda passed to
                 // ProgressDialog needs no dialog controls while it builds the document.
-                ProgressDialog.Execute(this.MainWindow, " ", () => { docWriter.CreateDocument(fn, showDoc); }, ProgressDialogSettings.WithSubLabel, "PDF Exportieren");
+                ProgressDialog.Execute(this.MainWindow, " ", () => { docWriter.CreateDocument(fileName, showDoc); }, ProgressDialogSettings.WithSubLabel, "PDF Exportieren");
 
                 // The dialog closes only after a successful file choice; a cancelled save or a
                 // locked file leaves it open.
@@ -164,9 +164,9 @@ namespace Pollux.UserControls.PrintDialog
         {
             // Each remove button sits in the item template, so its DataContext is the DocImage it
             // belongs to.
-            var context = (DocImage)((Button)sender).DataContext;
+            var image = (DocImage)((Button)sender).DataContext;
 
-            ImageHandler.DocumentImages.Remove(context);
+            ImageHandler.DocumentImages.Remove(image);
         }
 
         /// <summary>

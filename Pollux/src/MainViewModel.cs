@@ -43,7 +43,7 @@ namespace Pollux
         public double maxY;
 
         private Dictionary<object, object> mModelToVMMap = new Dictionary<object, object>();
-        private bool createMastLastfallDuringLoad = true;
+        private bool createMasterLastfallOnEnable = true;
         [XmlIgnore]
         private double mCurrentLongestEdge = -1d;
         [XmlIgnore]
@@ -280,13 +280,13 @@ namespace Pollux
                 if (mUserEdges == null)
                 {
                     mUserEdges = DManager.Input.UserEdges;
-                    mUserEdges.CollectionChanged += OnModelEdgesCollectionChanged;
+                    mUserEdges.CollectionChanged += OnUserEdgesCollectionChanged;
                 }
                 return mUserEdges;
             }
         }
 
-        protected virtual void OnModelEdgesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        protected virtual void OnUserEdgesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.OldItems != null)
             {
@@ -661,7 +661,7 @@ namespace Pollux
                             Lastfälle.Remove(masterLastfall);
                         }
                     }
-                    else if (createMastLastfallDuringLoad)
+                    else if (createMasterLastfallOnEnable)
                     {
                         CreateMasterLastfall();
                     }
@@ -989,9 +989,9 @@ namespace Pollux
                     // The flag stops the EigengewichtAktiviert setter from inserting a new master
                     // load case. The saved Lastfälle, read further down, are meant to supply it
                     // instead.
-                    createMastLastfallDuringLoad = false;
+                    createMasterLastfallOnEnable = false;
                     EigengewichtAktiviert = bool.Parse(systemElement.Element("EigengewichtAktiviert").Value);
-                    createMastLastfallDuringLoad = true;
+                    createMasterLastfallOnEnable = true;
                 }
                 if (systemElement.Element("VerwendeMindestbewehrung") != null)
                     DManager.Input.VerwendeMindestbewehrung = bool.Parse(systemElement.Element("VerwendeMindestbewehrung").Value);

@@ -132,30 +132,30 @@ namespace Pollux
             // scale factor 10, a screen x of 300 becomes 300 / 2 = 150, then 150 - 50 = 100, then
             // 100 / 10 = 10 model units. Changing the order gives wrong coordinates as soon as
             // zoom or translation differ from their neutral values.
-            var x = e.X1;
-            var y = e.Y1;
+            var x1 = e.X1;
+            var y1 = e.Y1;
             // X2 and Y2 are the second corner of the rectangle, not a width and height, so they go
             // through the same transform as the first corner.
-            var w = e.X2;
-            var h = e.Y2;
+            var x2 = e.X2;
+            var y2 = e.Y2;
 
-            x /= ViewManager.Instance.CurrentSystemZoomLevel;
-            y /= ViewManager.Instance.CurrentSystemZoomLevel;
-            w /= ViewManager.Instance.CurrentSystemZoomLevel;
-            h /= ViewManager.Instance.CurrentSystemZoomLevel;
+            x1 /= ViewManager.Instance.CurrentSystemZoomLevel;
+            y1 /= ViewManager.Instance.CurrentSystemZoomLevel;
+            x2 /= ViewManager.Instance.CurrentSystemZoomLevel;
+            y2 /= ViewManager.Instance.CurrentSystemZoomLevel;
 
-            x -= ViewManager.Instance.VisualTanslateX;
-            y -= ViewManager.Instance.VisualTanslateY;
-            w -= ViewManager.Instance.VisualTanslateX;
-            h -= ViewManager.Instance.VisualTanslateY;
+            x1 -= ViewManager.Instance.VisualTanslateX;
+            y1 -= ViewManager.Instance.VisualTanslateY;
+            x2 -= ViewManager.Instance.VisualTanslateX;
+            y2 -= ViewManager.Instance.VisualTanslateY;
             
-            x /= ViewManager.Instance.ScaleFactor;
-            y /= ViewManager.Instance.ScaleFactor;
-            w /= ViewManager.Instance.ScaleFactor;
-            h /= ViewManager.Instance.ScaleFactor;
+            x1 /= ViewManager.Instance.ScaleFactor;
+            y1 /= ViewManager.Instance.ScaleFactor;
+            x2 /= ViewManager.Instance.ScaleFactor;
+            y2 /= ViewManager.Instance.ScaleFactor;
 
-            SelectionHandler.SelectionHandler.AddDragSelection(x, y, w, h);
-            Console.WriteLine($"x: {x} y: {y} w:{w} h:{h}");
+            SelectionHandler.SelectionHandler.AddDragSelection(x1, y1, x2, y2);
+            Console.WriteLine($"x1: {x1} y1: {y1} x2: {x2} y2: {y2}");
         }
 
         /// <summary>
@@ -733,8 +733,8 @@ namespace Pollux
         {
             if (ViewManager.Instance.Mode == PBMode.HoleMode)
             {
-                var z = sender as MyZoomCanvas;
-                var clickPos = e.GetPosition(z);
+                var zoomCanvas = sender as MyZoomCanvas;
+                var clickPos = e.GetPosition(zoomCanvas);
                 mMainVM.Holes.Add(
                     new HoleModel(
                         Math.Round((clickPos.X - ViewManager.Instance.VisualTanslateX) / ViewManager.Instance.ScaleFactor, 4),
@@ -1273,10 +1273,10 @@ namespace Pollux
 
             GeometrieTab.SelectedIndex = 1;
 
-            var mEdge = new EdgeModel();
-            mEdge.StartNode = mMainVM.UserNodes[0];
-            mEdge.EndNode = mMainVM.UserNodes[1];
-            mMainVM.UserEdges.Add(mEdge);
+            var edge = new EdgeModel();
+            edge.StartNode = mMainVM.UserNodes[0];
+            edge.EndNode = mMainVM.UserNodes[1];
+            mMainVM.UserEdges.Add(edge);
         }
 
         /// <summary>
@@ -1405,7 +1405,7 @@ namespace Pollux
         public void DisplaySnackbarMessage(string message)
         {
             var queue = PolluxSnackbar.MessageQueue;
-            var success = Task.Factory.StartNew(() => queue.Enqueue(message));
+            Task.Factory.StartNew(() => queue.Enqueue(message));
         }
 
         #region Darstellung:
@@ -1583,11 +1583,11 @@ namespace Pollux
         /// </summary>
         private void DataGrid_LostFocus(object sender, RoutedEventArgs e)
         {
-            var focued = System.Windows.Input.FocusManager.GetFocusedElement(this) as Control;
-            if (focued == null)
+            var focused = System.Windows.Input.FocusManager.GetFocusedElement(this) as Control;
+            if (focused == null)
                 return;
 
-            if (focued.Parent != null && focued.Parent.GetType() != typeof(DataGridCell) && sender is DataGrid)
+            if (focused.Parent != null && focused.Parent.GetType() != typeof(DataGridCell) && sender is DataGrid)
             {
                 (sender as DataGrid).SelectedCells.Clear();
                 (sender as DataGrid).CommitEdit(DataGridEditingUnit.Row, true);
@@ -1596,8 +1596,8 @@ namespace Pollux
 
         private void GeometrieExpander_LostFocus(object sender, RoutedEventArgs e)
         {
-            var focued = System.Windows.Input.FocusManager.GetFocusedElement(this) as Control;
-            var ex = Util.MyVisualTreeHelper.FindParent<Expander>(focued);
+            var focused = System.Windows.Input.FocusManager.GetFocusedElement(this) as Control;
+            var expander = Util.MyVisualTreeHelper.FindParent<Expander>(focused);
         }
 
         private async void btn_AddImage_Click(object sender, RoutedEventArgs e)
@@ -1705,14 +1705,14 @@ namespace Pollux
             }
             else
             {
-                var sw = new SaveFileDialog();
-                sw.Filter = "png|*.png";
-                sw.DefaultExt = "png";
-                sw.OverwritePrompt = true;
-                if (sw.ShowDialog() == true)
+                var saveDialog = new SaveFileDialog();
+                saveDialog.Filter = "png|*.png";
+                saveDialog.DefaultExt = "png";
+                saveDialog.OverwritePrompt = true;
+                if (saveDialog.ShowDialog() == true)
                 {
-                    var path = sw.FileName;
-                    var il = new ImageBuilder();
+                    var path = saveDialog.FileName;
+                    var imageBuilder = new ImageBuilder();
 
                     // sicherheitsnetz, wenn die gesamte Grafik gezeichnet werden soll, werden die Punkte korrigiert
                     if (rbImageAll.IsChecked == true)
@@ -1738,12 +1738,12 @@ namespace Pollux
                     byte[] imgbytes;
                     if (type == DocImageType.Input)
                     {
-                        imgbytes = il.CreateInputImage(rect, ViewManager.Instance.BearingVisualization, ViewManager.Instance.LoadVisualization
+                        imgbytes = imageBuilder.CreateInputImage(rect, ViewManager.Instance.BearingVisualization, ViewManager.Instance.LoadVisualization
                             );
                     }
                     else
                     {
-                        imgbytes = il.CreateResultImage(resultData, rect, restype, resultunit);
+                        imgbytes = imageBuilder.CreateResultImage(resultData, rect, restype, resultunit);
                     }
 
                     System.IO.File.WriteAllBytes(path, imgbytes);
@@ -1834,8 +1834,8 @@ namespace Pollux
         {
             if ((sender as Button).DataContext is BeamModel)
             {
-                var b = (BeamModel)(sender as Button).DataContext;
-                mMainVM.Beams.Remove(b);
+                var beam = (BeamModel)(sender as Button).DataContext;
+                mMainVM.Beams.Remove(beam);
             }
         }
 
@@ -1843,9 +1843,9 @@ namespace Pollux
         {
             if ((sender as Button).DataContext is BeamModel)
             {
-                BeamModel b = (BeamModel)(sender as Button).DataContext;
+                BeamModel beam = (BeamModel)(sender as Button).DataContext;
                 var dialog = new BeamDialog();
-                dialog.SetBeam(b);
+                dialog.SetBeam(beam);
                 dialog.ShowDialog();
             }
         }

@@ -105,17 +105,17 @@ namespace Pollux.UserControls.ResultVisuals
         {
             get
             {
-                return mFEResult;
+                return mElementResult;
             }
             set
             {
-                mFEResult = value;
+                mElementResult = value;
                 UpdateLabels();
                 UpdateFilterBehavior();
             }
         }
 
-        CentralDataManager.FEElementResult mFEResult;
+        CentralDataManager.FEElementResult mElementResult;
 
 
         private void ViewManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -233,11 +233,9 @@ namespace Pollux.UserControls.ResultVisuals
 
         private void UpdateLabelPosition()
         {
-            var start = vectorLineStartPoint;
-            var mid = vectorLineMidPoint;
-
             // The second label sits one em below the first, so it moves with the font size. With
-            // em size 3, the first label's top is start.Y - 1.8 and the second's is start.Y + 1.
+            // em size 3, the first label's top is vectorLineStartPoint.Y - 1.8 and the second's
+            // is vectorLineStartPoint.Y + 1.
             double glyphOffset = VectorValueText.FontRenderingEmSize;
 
 

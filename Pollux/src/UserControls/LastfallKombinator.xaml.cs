@@ -44,9 +44,9 @@ namespace Pollux.UserControls
         /// The fields and DataContext are set before InitializeComponent so that bindings to
         /// MainVM.Lastfälle and LFKombination resolve on load.
         /// </summary>
-        public LastfallKombinator(LastfallKombination lfk, MainViewModel mMainVM)
+        public LastfallKombinator(LastfallKombination lfk, MainViewModel mainVM)
         {
-            this.MainVM = mMainVM;
+            this.MainVM = mainVM;
             DataContext = this;
             LFKombination = lfk;
 

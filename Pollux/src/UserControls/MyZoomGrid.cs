@@ -83,7 +83,7 @@ namespace Pollux.UserControls
             double dotDistance = GlobalSettings.Instance.BackgroundGridSize *
                                  ViewManager.Instance.ScaleFactor;
 
-            var GridBrush = new VisualBrush
+            var gridBrush = new VisualBrush
             {
                 Viewport = new Rect(1.9, -0.1, dotDistance, dotDistance),
                 ViewportUnits = BrushMappingMode.Absolute,
@@ -99,9 +99,9 @@ namespace Pollux.UserControls
 
             visual.Children.Add(new System.Windows.Shapes.Rectangle() { Height = 1, Width = 0.03, Fill = new SolidColorBrush(Colors.LightGray), HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top });
 
-            GridBrush.Visual = visual;
+            gridBrush.Visual = visual;
 
-            this.Background = GridBrush;
+            this.Background = gridBrush;
         }
         private double mScale = 1.0;
         private ScaleTransform mCanvasScaleTransform;

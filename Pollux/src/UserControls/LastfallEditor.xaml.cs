@@ -133,11 +133,11 @@ namespace Pollux.UserControls
                     // The question is asked at most once. Declining or cancelling aborts before
                     // any combination is changed.
                     bool ask = false;
-                    foreach (var item in MainVM.LastfallKombinationen)
+                    foreach (var kombination in MainVM.LastfallKombinationen)
                     {
-                        foreach (var item2 in item.LastfälleMitFaktor)
+                        foreach (var lastfallMitFaktor in kombination.LastfälleMitFaktor)
                         {
-                            if (item2.CurrentLastfall == CurrentLastfall)
+                            if (lastfallMitFaktor.CurrentLastfall == CurrentLastfall)
                             {
                                 if (!ask)
                                 {
@@ -153,7 +153,7 @@ namespace Pollux.UserControls
                         }
                         // Runs for every combination, including those that never contain the load
                         // case; there it removes nothing.
-                        item.LastfälleMitFaktor.RemoveAll(lmf => lmf.CurrentLastfall == CurrentLastfall);
+                        kombination.LastfälleMitFaktor.RemoveAll(lmf => lmf.CurrentLastfall == CurrentLastfall);
                     }
                     MainVM.Lastfälle.Remove(CurrentLastfall);
                 }

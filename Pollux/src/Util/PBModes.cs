@@ -10,7 +10,7 @@ namespace Pollux.Util
 	/// <summary>
 	/// Modi, in denen die Pollux-Eingabe angesprochen werden kann
 	/// </summary>
-	public enum PBModess
+	public enum PBModes
 	{
 		/// <summary>
 		/// MODE_POINT is the first member and therefore the default value of the enum.

@@ -26,14 +26,14 @@ namespace Pollux.UserControls
                     mActiveLager = value;
                     // Assigning null here throws, because value is dereferenced without a check.
                     PropertyChangedEventManager.AddHandler(mActiveLager, mActiveLager_PropertyChanged, string.Empty);
-                    UpdateLayout();
+                    UpdateBearingFlags();
                 }
             }
         }
 
         private void mActiveLager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            UpdateLayout();
+            UpdateBearingFlags();
         }
 
         public LagerSymbol()
@@ -61,11 +61,11 @@ namespace Pollux.UserControls
         }
 
         /// <summary>
-        /// This hides FrameworkElement.UpdateLayout. Each flag that is set gives a filled black
+        /// Recolours the Dw, Ru and Rv dots from mActiveLager. Each flag that is set gives a filled black
         /// circle, otherwise a white circle with a gray outline. It requires mActiveLager to be
         /// non-null.
         /// </summary>
-        private void UpdateLayout()
+        private void UpdateBearingFlags()
         {
             LagerDw.Fill = mActiveLager.Dw ? Brushes.Black : Brushes.White;
             LagerRu.Fill = mActiveLager.Ru ? Brushes.Black : Brushes.White;

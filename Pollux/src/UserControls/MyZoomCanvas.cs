@@ -46,7 +46,7 @@ namespace Pollux.UserControls
                 LayoutTransform = mCanvasScaleTransform;
 
                 // The zoom is pushed to the matching ViewManager property only when it differs.
-                // The echo back through Instance_PropertyChanged then hits the equality return,
+                // The echo back through ViewManager_PropertyChanged then hits the equality return,
                 // which stops the loop.
                 if (IsSystemCanvas)
                 {
@@ -80,7 +80,7 @@ namespace Pollux.UserControls
             mCanvasScaleTransform = new ScaleTransform(1, 1);
             LayoutTransform = mCanvasScaleTransform;
             GlobalSettings.Instance.PropertyChanged += GlobalSettings_PropertyChanged;
-            ViewManager.Instance.PropertyChanged += Instance_PropertyChanged;
+            ViewManager.Instance.PropertyChanged += ViewManager_PropertyChanged;
 
             this.MouseMove += MyZoomCanvas_MouseMove;
 
@@ -119,7 +119,7 @@ namespace Pollux.UserControls
         /// Each canvas follows only its own zoom property, so the system and result views zoom
         /// independently.
         /// </summary>
-        private void Instance_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ViewManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "CurrentSystemZoomLevel")
                 if (IsSystemCanvas)

@@ -156,13 +156,13 @@ namespace Pollux.UserControls.Beam
             // LIVECHARTS
 
             // Create AsMainSeries
-            Func<ChartPoint, string> AsMainPointLabel = chartPoint => string.Format("{0}", chartPoint.Y);
+            Func<ChartPoint, string> PlainPointLabel = chartPoint => string.Format("{0}", chartPoint.Y);
             // Point labels for As show the magnitude only, matching the axis formatter that drops
             // the sign, e.g. -3.5 is labelled 3.5.
-            Func<ChartPoint, string> MyPointLabel = chartPoint => string.Format("{0}", Math.Abs(chartPoint.Y));
+            Func<ChartPoint, string> AbsolutePointLabel = chartPoint => string.Format("{0}", Math.Abs(chartPoint.Y));
             // Used for the Md,y series: labels show the negated value, matching
             // InverseSignFormatter on its Y axis, so a plotted 12 reads as -12.
-            Func<ChartPoint, string> AswPointLabel = chartPoint => (-1 * chartPoint.Y).ToString();
+            Func<ChartPoint, string> NegatedPointLabel = chartPoint => (-1 * chartPoint.Y).ToString();
 
             SeriesCollection AsMainSeries = new SeriesCollection
             {
@@ -179,7 +179,7 @@ namespace Pollux.UserControls.Beam
                     PointForeground = Brushes.DodgerBlue,
                     Fill = Brushes.Transparent,
                     Stroke = Brushes.DodgerBlue,
-                    LabelPoint = MyPointLabel
+                    LabelPoint = AbsolutePointLabel
                 }
             };
             SeriesCollection AswSeries = new SeriesCollection
@@ -195,7 +195,7 @@ namespace Pollux.UserControls.Beam
                     PointGeometrySize = 5,
                     Stroke = Brushes.Orange,
                     Fill = Brushes.Transparent,
-                    LabelPoint = AsMainPointLabel
+                    LabelPoint = PlainPointLabel
                 }
             };
 
@@ -213,7 +213,7 @@ namespace Pollux.UserControls.Beam
                     PointGeometrySize = 5,
                     Stroke = Brushes.Black,
                     Fill = Brushes.Transparent,
-                    LabelPoint = AsMainPointLabel
+                    LabelPoint = PlainPointLabel
                 }
             };
             SeriesCollection MySeries = new SeriesCollection
@@ -229,7 +229,7 @@ namespace Pollux.UserControls.Beam
                     Stroke = Brushes.DarkGreen,
                     PointGeometrySize = 5,
                     Fill = Brushes.Transparent,
-                    LabelPoint = AswPointLabel
+                    LabelPoint = NegatedPointLabel
                 }
             };
             

@@ -90,8 +90,8 @@ namespace Pollux.UserControls.Auflager
 
             cb_SelectedAxis.ItemsSource = Enum.GetValues(typeof(AxisType)).Cast<AxisType>().Distinct();
 
-            var MSQ = new SnackbarMessageQueue(TimeSpan.FromMilliseconds(1500));
-            PolluxSnackbar.MessageQueue = MSQ;
+            var messageQueue = new SnackbarMessageQueue(TimeSpan.FromMilliseconds(1500));
+            PolluxSnackbar.MessageQueue = messageQueue;
         }
 
         public void Render()
@@ -119,14 +119,14 @@ namespace Pollux.UserControls.Auflager
                 return;
             }
 
-            object LF;
+            object selection;
             if (LFKRadio.IsChecked == true && mSelectedLFK != null)
             {
-                LF = SelectedLFK;
+                selection = SelectedLFK;
             }
             else if (LFRadio.IsChecked == true && mSelectedLastfall != null)
             {
-                LF = mSelectedLastfall;
+                selection = mSelectedLastfall;
             }
             else
             {
@@ -145,28 +145,28 @@ namespace Pollux.UserControls.Auflager
             {
                 DisplayUnit.Content = "[kNm/m]";
             }
-            var VerformungenPerEdge = CDUtil.GetAllEdgeReactions(LF, axis);
+            var reaktionenPerEdge = CDUtil.GetAllEdgeReactions(selection, axis);
 
             // Display index 0 shows all values, 1 shows min/max labels only, and anything else,
             // including no selection, shows averages.
-            if (VerformungenPerEdge.Count > 0)
+            if (reaktionenPerEdge.Count > 0)
             {
                 if (cb_DisplayMethod.SelectedIndex == 0)
                 {
-                    DrawFullGraph(VerformungenPerEdge, false);
+                    DrawFullGraph(reaktionenPerEdge, false);
                 }
                 else if (cb_DisplayMethod.SelectedIndex == 1)
                 {
-                    DrawFullGraph(VerformungenPerEdge, true);
+                    DrawFullGraph(reaktionenPerEdge, true);
                 }
                 else
                 {
-                    DrawAverageGraph(VerformungenPerEdge);
+                    DrawAverageGraph(reaktionenPerEdge);
                 }
             }
 
             // Node reactions are drawn after the curves so their labels are added on top.
-            Dictionary<NodeModel, double> values = CDUtil.GetAllNodeReactions(LF, SelectedAxis);
+            Dictionary<NodeModel, double> values = CDUtil.GetAllNodeReactions(selection, SelectedAxis);
 
             if (values.Count > 0)
             {
@@ -177,9 +177,9 @@ namespace Pollux.UserControls.Auflager
             }
         }
 
-        private void PrintNodeValue(NodeModel node, double verformung)
+        private void PrintNodeValue(NodeModel node, double reaktion)
         {
-            var label = GetValueLabel(verformung);
+            var label = GetValueLabel(reaktion);
             this.ZoomControl.ZCanvas.Children.Add(label);
             // The label has to be on the canvas and laid out before ActualHeight is valid for
             // centring; before that it reads 0.
@@ -197,11 +197,11 @@ namespace Pollux.UserControls.Auflager
         /// Throws if any edge has an empty value list, because Max and Min on an empty sequence
         /// throw. Item1 is the minimum, Item2 the maximum.
         /// </summary>
-        private Tuple<double, double> GetGlobalMinMax(Dictionary<EdgeModel, List<double>> VerformungenPerEdge)
+        private Tuple<double, double> GetGlobalMinMax(Dictionary<EdgeModel, List<double>> reaktionenPerEdge)
         {
             var max = double.MinValue;
             var min = double.MaxValue;
-            foreach (var values in VerformungenPerEdge.Values)
+            foreach (var values in reaktionenPerEdge.Values)
             {
                 // Starting from MinValue/MaxValue means the first edge always replaces both
                 // bounds.
@@ -258,19 +258,19 @@ namespace Pollux.UserControls.Auflager
             };
         }
 
-        private void DrawFullGraph(Dictionary<EdgeModel, List<double>> VerformungenPerEdge, bool showOnlyMinMax)
+        private void DrawFullGraph(Dictionary<EdgeModel, List<double>> reaktionenPerEdge, bool showOnlyMinMax)
         {
-            var btParameter = GetGlobalMinMax(VerformungenPerEdge);
+            var globalMinMax = GetGlobalMinMax(reaktionenPerEdge);
 
-            double maxBodenspannungAbs = Math.Max(Math.Abs(btParameter.Item1), Math.Abs(btParameter.Item2));
+            double maxAbsValue = Math.Max(Math.Abs(globalMinMax.Item1), Math.Abs(globalMinMax.Item2));
             // Scales the largest absolute value over all edges to scaleFactor pixels, so every
             // edge shares one scale. Example: values between -20 and 40 give factor 50/40 = 1.25,
             // and 40 is drawn 50 pixels off the member.
-            double factor = scaleFactor / maxBodenspannungAbs;
+            double factor = scaleFactor / maxAbsValue;
 
-            foreach (var edge in VerformungenPerEdge.Keys)
+            foreach (var edge in reaktionenPerEdge.Keys)
             {
-                var values = VerformungenPerEdge[edge];
+                var values = reaktionenPerEdge[edge];
                 var minValue = values.Min();
                 var maxValue = values.Max();
 
@@ -289,7 +289,7 @@ namespace Pollux.UserControls.Auflager
                 int count = 0;
                 // When every value is zero the division above gives infinity; falling back to
                 // scaleFactor keeps the offsets at zero instead of producing NaN coordinates.
-                if (maxBodenspannungAbs == 0)
+                if (maxAbsValue == 0)
                 {
                     factor = scaleFactor;
                 }
@@ -297,7 +297,7 @@ namespace Pollux.UserControls.Auflager
                 // Turns the value labels to follow the member's perpendicular. A member parallel
                 // to the Y axis gives o_y = 0, so o_x / o_y is infinite and Atan returns ±90
                 // degrees.
-                RotateTransform rotateTransform1 = new RotateTransform(Math.Atan(o_x / o_y) * 180 / Math.PI,
+                RotateTransform labelRotation = new RotateTransform(Math.Atan(o_x / o_y) * 180 / Math.PI,
                                                                        0.5,
                                                                        0.5);
 
@@ -330,7 +330,7 @@ namespace Pollux.UserControls.Auflager
                         Canvas.SetLeft(label, xPos);
                         Canvas.SetTop(label, yPos);
                         Panel.SetZIndex(label, 100);
-                        label.LayoutTransform = rotateTransform1;
+                        label.LayoutTransform = labelRotation;
 
                         count++;
                     }
@@ -365,7 +365,7 @@ namespace Pollux.UserControls.Auflager
                             Canvas.SetLeft(label, xPos);
                             Canvas.SetTop(label, yPos);
                             Panel.SetZIndex(label, 100);
-                            label.LayoutTransform = rotateTransform1;
+                            label.LayoutTransform = labelRotation;
                         }
 
                         endPoint = point;
@@ -385,20 +385,20 @@ namespace Pollux.UserControls.Auflager
             }
         }
 
-        private void DrawMinMaxGraph(Dictionary<EdgeModel, List<double>> VerformungenPerEdge)
+        private void DrawMinMaxGraph(Dictionary<EdgeModel, List<double>> reaktionenPerEdge)
         {
-            var btParameter = GetGlobalMinMax(VerformungenPerEdge);
+            var globalMinMax = GetGlobalMinMax(reaktionenPerEdge);
 
-            double maxBodenspannungAbs = Math.Max(Math.Abs(btParameter.Item1), Math.Abs(btParameter.Item2));
-            double factor = scaleFactor / maxBodenspannungAbs;
-            if (maxBodenspannungAbs == 0)
+            double maxAbsValue = Math.Max(Math.Abs(globalMinMax.Item1), Math.Abs(globalMinMax.Item2));
+            double factor = scaleFactor / maxAbsValue;
+            if (maxAbsValue == 0)
             {
                 factor = scaleFactor;
             }
 
-            foreach (var edge in VerformungenPerEdge.Keys)
+            foreach (var edge in reaktionenPerEdge.Keys)
             {
-                var values = VerformungenPerEdge[edge];
+                var values = reaktionenPerEdge[edge];
 
                 var parameters = GetOriginAndRightAngleVector(edge);
 
@@ -470,18 +470,18 @@ namespace Pollux.UserControls.Auflager
             }
         }
 
-        private void DrawAverageGraph(Dictionary<EdgeModel, List<double>> VerformungenPerEdge)
+        private void DrawAverageGraph(Dictionary<EdgeModel, List<double>> reaktionenPerEdge)
         {
             var averages = new Dictionary<EdgeModel, double>();
-            foreach (var key in VerformungenPerEdge.Keys)
+            foreach (var key in reaktionenPerEdge.Keys)
             {
-                averages.Add(key, VerformungenPerEdge[key].Average());
+                averages.Add(key, reaktionenPerEdge[key].Average());
             }
             // One common scale over all edge averages, with the same zero fallback as the full
             // graph. This throws if there are no edges, because Max on an empty sequence throws.
-            double maxBodenspannungAbs = Math.Max(Math.Abs(averages.Values.Max()), Math.Abs(averages.Values.Min()));
-            double factor = scaleFactor / maxBodenspannungAbs;
-            if (maxBodenspannungAbs == 0)
+            double maxAbsValue = Math.Max(Math.Abs(averages.Values.Max()), Math.Abs(averages.Values.Min()));
+            double factor = scaleFactor / maxAbsValue;
+            if (maxAbsValue == 0)
             {
                 factor = scaleFactor;
             }
@@ -519,13 +519,13 @@ namespace Pollux.UserControls.Auflager
                 lastLine.Stroke = average >= 0 ? Brushes.Black : Brushes.Red;
                 this.ZoomControl.ZCanvas.Children.Add(lastLine);
 
-                var secondPoint = new Line();
-                secondPoint.X1 = point.X;
-                secondPoint.Y1 = point.Y;
-                secondPoint.X2 = lastLine.X2;
-                secondPoint.Y2 = lastLine.Y2;
-                secondPoint.Stroke = average >= 0 ? Brushes.Black : Brushes.Red;
-                this.ZoomControl.ZCanvas.Children.Add(secondPoint);
+                var averageLine = new Line();
+                averageLine.X1 = point.X;
+                averageLine.Y1 = point.Y;
+                averageLine.X2 = lastLine.X2;
+                averageLine.Y2 = lastLine.Y2;
+                averageLine.Stroke = average >= 0 ? Brushes.Black : Brushes.Red;
+                this.ZoomControl.ZCanvas.Children.Add(averageLine);
 
                 // Print value as Label
                 var label = GetValueLabel(average);
@@ -533,8 +533,8 @@ namespace Pollux.UserControls.Auflager
                 this.ZoomControl.ZCanvas.Children.Add(label);
                 // The label's top-left corner is set at the midpoint of the offset line; the label
                 // is not centred there.
-                Canvas.SetLeft(label, (secondPoint.X1 + (secondPoint.X2)) / 2);
-                Canvas.SetTop(label, (secondPoint.Y1 + (secondPoint.Y2)) / 2);
+                Canvas.SetLeft(label, (averageLine.X1 + (averageLine.X2)) / 2);
+                Canvas.SetTop(label, (averageLine.Y1 + (averageLine.Y2)) / 2);
             }
         }
 
@@ -669,24 +669,24 @@ namespace Pollux.UserControls.Auflager
             // Combination is the default. A load case is used only when its radio button is
             // checked and one is selected; otherwise the combination is used even if it is null,
             // and then nothing is added.
-            object SelectedLast = SelectedLFK;
+            object selectedLoad = SelectedLFK;
             if (LFRadio.IsChecked == true && mSelectedLastfall != null)
             {
-                SelectedLast = mSelectedLastfall;
+                selectedLoad = mSelectedLastfall;
             }
 
-            if (SelectedLast != null)
+            if (selectedLoad != null)
             {
-                ImageHandler.AddImage(true, new Rect(0, 0, 0, 0), DocImageType.SupportReactions, SelectedLast, LFKResultDisplayUnit.SumCurveBearingStress, ResultVisualizationType.Average, LoadVisualizationType.Unscaled, false, SelectedAxis, dispType);
+                ImageHandler.AddImage(true, new Rect(0, 0, 0, 0), DocImageType.SupportReactions, selectedLoad, LFKResultDisplayUnit.SumCurveBearingStress, ResultVisualizationType.Average, LoadVisualizationType.Unscaled, false, SelectedAxis, dispType);
                 DisplaySnackbarMessage("Grafik wurde zum PDF-Dokument hinzugefügt");
             }
         }
 
         public void DisplaySnackbarMessage(string message)
         {
-            var MSQ = PolluxSnackbar.MessageQueue;
+            var messageQueue = PolluxSnackbar.MessageQueue;
             // Enqueue is called on a background task instead of the calling thread.
-            Task.Factory.StartNew(() => MSQ.Enqueue(message));
+            Task.Factory.StartNew(() => messageQueue.Enqueue(message));
         }
     }
 }

@@ -95,8 +95,8 @@ namespace Pollux.UserControls
             // Form data binding
             this.DataContext = this;
 
-            bool nodesInSelction = false;
-            bool edgesInSelction = false;
+            bool nodesInSelection = false;
+            bool edgesInSelection = false;
 
             // Anything that is not a NodeModel counts as an edge here. The loop stops early once
             // both kinds have been seen.
@@ -104,14 +104,14 @@ namespace Pollux.UserControls
             {
                 if (o is NodeModel)
                 {
-                    nodesInSelction = true;
+                    nodesInSelection = true;
                 }
                 else
                 {
-                    edgesInSelction = true;
+                    edgesInSelection = true;
                 }
 
-                if (nodesInSelction && edgesInSelction)
+                if (nodesInSelection && edgesInSelection)
                 {
                     break;
                 }
@@ -119,11 +119,11 @@ namespace Pollux.UserControls
 
             // Edges are checked first and nodes second, so in a mixed selection the node button
             // ends up checked and node mode is the one shown.
-            radioEdges.IsChecked = edgesInSelction;
-            radioNodes.IsChecked = nodesInSelction;
+            radioEdges.IsChecked = edgesInSelection;
+            radioNodes.IsChecked = nodesInSelection;
 
-            radioNodes.IsEnabled = nodesInSelction;
-            radioEdges.IsEnabled = edgesInSelction;
+            radioNodes.IsEnabled = nodesInSelection;
+            radioEdges.IsEnabled = edgesInSelection;
 
             // SelectedLastfall must be set before the window loads, otherwise this line throws.
             lblSelectedLf.Content = SelectedLastfall.Name ?? "";
