@@ -781,8 +781,8 @@ namespace Pollux
             }
             double width = Math.Abs(maxNodeX - minNodeX);
             double height = Math.Abs(maxNodeY - minNodeY);
-            width = width * VManager.ScaleFactor + VManager.VisualTanslateX + 50d;
-            height = height * VManager.ScaleFactor + VManager.VisualTanslateY + 50d;
+            width = width * VManager.ScaleFactor + VManager.VisualTranslateX + 50d;
+            height = height * VManager.ScaleFactor + VManager.VisualTranslateY + 50d;
             VManager.RequiredCanvasSize = new Size(width, height);
         }
 

@@ -144,10 +144,10 @@ namespace Pollux
             x2 /= ViewManager.Instance.CurrentSystemZoomLevel;
             y2 /= ViewManager.Instance.CurrentSystemZoomLevel;
 
-            x1 -= ViewManager.Instance.VisualTanslateX;
-            y1 -= ViewManager.Instance.VisualTanslateY;
-            x2 -= ViewManager.Instance.VisualTanslateX;
-            y2 -= ViewManager.Instance.VisualTanslateY;
+            x1 -= ViewManager.Instance.VisualTranslateX;
+            y1 -= ViewManager.Instance.VisualTranslateY;
+            x2 -= ViewManager.Instance.VisualTranslateX;
+            y2 -= ViewManager.Instance.VisualTranslateY;
             
             x1 /= ViewManager.Instance.ScaleFactor;
             y1 /= ViewManager.Instance.ScaleFactor;
@@ -737,8 +737,8 @@ namespace Pollux
                 var clickPos = e.GetPosition(zoomCanvas);
                 mMainVM.Holes.Add(
                     new HoleModel(
-                        Math.Round((clickPos.X - ViewManager.Instance.VisualTanslateX) / ViewManager.Instance.ScaleFactor, 4),
-                        Math.Round((clickPos.Y - ViewManager.Instance.VisualTanslateY) / ViewManager.Instance.ScaleFactor, 4)));
+                        Math.Round((clickPos.X - ViewManager.Instance.VisualTranslateX) / ViewManager.Instance.ScaleFactor, 4),
+                        Math.Round((clickPos.Y - ViewManager.Instance.VisualTranslateY) / ViewManager.Instance.ScaleFactor, 4)));
             }
             else if (e.ChangedButton == MouseButton.Left && !((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control))
             {

@@ -100,8 +100,8 @@ namespace Pollux.UserControls
             double xCG = canvasPos.X;
             double yCG = canvasPos.Y;
 
-            xCG -= ViewManager.Instance.VisualTanslateX;
-            yCG -= ViewManager.Instance.VisualTanslateY;
+            xCG -= ViewManager.Instance.VisualTranslateX;
+            yCG -= ViewManager.Instance.VisualTranslateY;
 
             xCG /= ViewManager.Instance.ScaleFactor;
             yCG /= ViewManager.Instance.ScaleFactor;

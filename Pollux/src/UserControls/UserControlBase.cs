@@ -14,7 +14,7 @@ namespace Pollux.UserControls
         {
             // The offset is read once at construction. Later changes in ViewManager do not move
             // controls that already exist.
-            this.RenderTransform = new TranslateTransform(ViewManager.Instance.VisualTanslateX, ViewManager.Instance.VisualTanslateY);
+            this.RenderTransform = new TranslateTransform(ViewManager.Instance.VisualTranslateX, ViewManager.Instance.VisualTranslateY);
         }
     }
 }

@@ -298,7 +298,7 @@ namespace Pollux.UserControls.ResultVisuals
                 // The ellipse is 6 wide, so moving it left and up by 3 centres it on the node.
                 Canvas.SetLeft(node, (userNode.X * VManager.ScaleFactor) - 3);
                 Canvas.SetTop(node, (userNode.Y * VManager.ScaleFactor) - 3);
-                node.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
+                node.RenderTransform = new TranslateTransform(VManager.VisualTranslateX, VManager.VisualTranslateY);
             }
 
             //adding lines
@@ -313,7 +313,7 @@ namespace Pollux.UserControls.ResultVisuals
                 line.StrokeThickness = 1;
                 line.Opacity = 1;
 
-                line.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
+                line.RenderTransform = new TranslateTransform(VManager.VisualTranslateX, VManager.VisualTranslateY);
                 ResultZoomControl.ZCanvas.Children.Add(line);
                 
                 // add bearing
@@ -340,7 +340,7 @@ namespace Pollux.UserControls.ResultVisuals
                     // weise hitLine das jeweilige Element zu
                     hitLine.Tag = edge;
 
-                    hitLine.RenderTransform = new TranslateTransform(VManager.VisualTanslateX, VManager.VisualTanslateY);
+                    hitLine.RenderTransform = new TranslateTransform(VManager.VisualTranslateX, VManager.VisualTranslateY);
                     ResultZoomControl.ZCanvas.Children.Add(hitLine);
 
                     hitLine.MouseDown += EdgeHitLine_MouseDown;

@@ -6,7 +6,7 @@ using Util.PropertyChanged;
 namespace Util {
 	/// <summary>
 	/// View state shared by the windows and the image library. Every setter reports its own property name when the
-	/// value changes. Canvas pixel = model coordinate [m] * ScaleFactor + VisualTanslateX/Y.
+	/// value changes. Canvas pixel = model coordinate [m] * ScaleFactor + VisualTranslateX/Y.
 	/// </summary>
 	public class ViewManager : ModelBase {
 		public static ViewManager Instance { get; } = new ViewManager();
@@ -27,11 +27,11 @@ namespace Util {
 		public double ScaleFactor { get { return mScaleFactor; } set { Set(ref mScaleFactor, value); } }
 		private double mScaleFactor = 50;
 
-		public double VisualTanslateX { get { return mVisualTanslateX; } set { Set(ref mVisualTanslateX, value); } }
-		private double mVisualTanslateX = 100;
+		public double VisualTranslateX { get { return mVisualTranslateX; } set { Set(ref mVisualTranslateX, value); } }
+		private double mVisualTranslateX = 100;
 
-		public double VisualTanslateY { get { return mVisualTanslateY; } set { Set(ref mVisualTanslateY, value); } }
-		private double mVisualTanslateY = 100;
+		public double VisualTranslateY { get { return mVisualTranslateY; } set { Set(ref mVisualTranslateY, value); } }
+		private double mVisualTranslateY = 100;
 
 		public double MinZoomLevel { get { return mMinZoomLevel; } set { Set(ref mMinZoomLevel, value); } }
 		private double mMinZoomLevel = 0.2;
