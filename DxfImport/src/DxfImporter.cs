@@ -158,10 +158,10 @@ namespace DxfImport
 
         /// <summary>
         /// Adds the points (one point) and line segments (two points) of the entities to result, each
-        /// with its layer key. Block inserts are expanded only if blocks is set; entities of a block on
+        /// with its layer key. Block inserts are expanded only if expandBlocks is set; entities of a block on
         /// layer 0 take the layer of the insert.
         /// </summary>
-        private void Collect(List<DxfEntity> source, Matrix transform, string insertLayer, bool blocks, List<Tuple<int, Point[]>> result)
+        private void Collect(List<DxfEntity> source, Matrix transform, string insertLayer, bool expandBlocks, List<Tuple<int, Point[]>> result)
         {
             foreach (DxfEntity entity in source)
             {
@@ -172,14 +172,14 @@ namespace DxfImport
                 if (entity.BlockName != null)
                 {
                     DxfBlock block;
-                    if (blocks && this.blocks.TryGetValue(entity.BlockName, out block))
+                    if (expandBlocks && this.blocks.TryGetValue(entity.BlockName, out block))
                     {
                         Matrix insert = Matrix.Identity;
                         insert.Translate(-block.BasePoint.X, -block.BasePoint.Y);
                         insert.Scale(entity.ScaleX, entity.ScaleY);
                         insert.Rotate(entity.Rotation);
                         insert.Translate(entity.Points[0].X, entity.Points[0].Y);
-                        Collect(block.Entities, insert * transform, layer, blocks, result);
+                        Collect(block.Entities, insert * transform, layer, expandBlocks, result);
                     }
                 }
                 else if (entity.IsPoint)
@@ -200,19 +200,19 @@ namespace DxfImport
         /// <summary>
         /// Points (nodes) and line segments (edges) of the chosen kinds on the given layers (all layers if null).
         /// </summary>
-        private List<Tuple<int, Point[]>> GetElements(bool blocks, bool nodes, bool edges, List<int> layers)
+        private List<Tuple<int, Point[]>> GetElements(bool expandBlocks, bool nodes, bool edges, List<int> layers)
         {
             var elements = new List<Tuple<int, Point[]>>();
-            Collect(entities, Matrix.Identity, null, blocks, elements);
+            Collect(entities, Matrix.Identity, null, expandBlocks, elements);
             return elements.Where(e => (e.Item2.Length == 1 ? nodes : edges) && (layers == null || layers.Contains(e.Item1))).ToList();
         }
 
         /// <summary>
         /// Fills LayerNames and LayerElementCounts with all layers and the number of elements of the chosen kinds on them.
         /// </summary>
-        public void UpdateLayerCounts(bool blocks, bool nodes, bool edges)
+        public void UpdateLayerCounts(bool expandBlocks, bool nodes, bool edges)
         {
-            List<Tuple<int, Point[]>> elements = GetElements(blocks, nodes, edges, null);
+            List<Tuple<int, Point[]>> elements = GetElements(expandBlocks, nodes, edges, null);
             LayerNames.Clear();
             LayerElementCounts.Clear();
             for (int i = 0; i < layers.Count; i++)
@@ -225,9 +225,9 @@ namespace DxfImport
         /// <summary>
         /// Number of points (Item1) and lines (Item2) that LoadDxfElements would load.
         /// </summary>
-        public Tuple<int, int> CountDxfElements(bool blocks, bool nodes, bool edges, List<int> layers)
+        public Tuple<int, int> CountDxfElements(bool expandBlocks, bool nodes, bool edges, List<int> layers)
         {
-            List<Tuple<int, Point[]>> elements = GetElements(blocks, nodes, edges, layers);
+            List<Tuple<int, Point[]>> elements = GetElements(expandBlocks, nodes, edges, layers);
             return Tuple.Create(elements.Count(e => e.Item2.Length == 1), elements.Count(e => e.Item2.Length == 2));
         }
 
@@ -236,9 +236,9 @@ namespace DxfImport
         /// input. Points at the same position become one node. With moveToCenter the centre of the
         /// elements' bounding box is moved to the origin; then all coordinates are multiplied by scale.
         /// </summary>
-        public void LoadDxfElements(bool blocks, bool nodes, bool edges, List<int> layers, bool moveToCenter, double scale)
+        public void LoadDxfElements(bool expandBlocks, bool nodes, bool edges, List<int> layers, bool moveToCenter, double scale)
         {
-            List<Tuple<int, Point[]>> elements = GetElements(blocks, nodes, edges, layers);
+            List<Tuple<int, Point[]>> elements = GetElements(expandBlocks, nodes, edges, layers);
             List<Point> allPoints = elements.SelectMany(e => e.Item2).ToList();
             if (allPoints.Count == 0)
                 return;
